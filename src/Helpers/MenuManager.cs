@@ -36,7 +36,7 @@ namespace Template.Helpers
             }
         }
 
-        public void ActivatePanel(string description, bool closePreviousPanel, bool activateBlocker)
+        public void ActivatePanel(string description, bool closePreviousPanel = true, bool activateBlocker = true)
         {
             MenuPanel menuPanel = ReturnMenuPanel(description);
             if (menuPanel == null)

@@ -340,7 +340,7 @@ namespace Template.Helpers
 
     public static class ExtensionMethod
     {
-        public static void CrossFadeAlphaFixed(this UnityEngine.UI.Graphic img, float alpha, float duration, bool ignoreTimeScale)
+        public static void CrossFadeAlphaFixed(this UnityEngine.UI.Graphic img, float alpha, float duration, bool ignoreTimeScale = false)
         {
             if (alpha == 1)
             {

@@ -136,7 +136,7 @@ namespace Template.Nordemex
 
         IEnumerator ShowMatchResultSeq()
         {
-            UpdateButtonState(correctMatch ? MemoryButtonState.correct : MemoryButtonState.incorrect);
+            UpdateButtonState(correctMatch ? MemoryButtonState.correct : MemoryButtonState.wrong);
 
             yield return new WaitForSeconds(taskUI.settings.showMatchDelay);
 

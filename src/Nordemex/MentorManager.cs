@@ -36,7 +36,7 @@ namespace Template.Nordemex
             this.loginManager = loginManager;
         }
 
-        public void SelectMentor(string name)
+        public void SelectMentor(string name = null)
         {
             currentMentor = settings.ReturnMentorSet(Tools.OrDefault(name, settings.defaultMentorName));
             if (currentMentor == null)

@@ -10,7 +10,7 @@ namespace Template.Nordemex
         public NextAction()
         {}
 
-        public NextAction(Action<bool> action, bool value)
+        public NextAction(Action<bool> action, bool value = true)
         {
             ClearActions();
             actionBool += action;

@@ -483,6 +483,14 @@ namespace Template.Nordemex {
                 (MenuEvent)null;
         }
 
+        protected override MenuEventString ReturnMenuEventStringMethod(string description) {
+            return null;
+        }
+
+        protected override MenuEvent ReturnMenuEventIndexMethod(int index) {
+            return null;
+        }
+
         protected override MenuEventInt ReturnMenuEventIntMethod(int parameter) {
             if(settings.debugOn) {
                 Debug.Log("Selected: " + parameter + " from DDList");

@@ -222,5 +222,17 @@ namespace Template.Nordemex {
                 description == settings.exitButton ? ExitButtonClicked :
                 (MenuEvent)null;
         }
+
+        protected override MenuEventString ReturnMenuEventStringMethod(string description) {
+            return null;
+        }
+
+        protected override MenuEvent ReturnMenuEventIndexMethod(int index) {
+            return null;
+        }
+
+        protected override MenuEventInt ReturnMenuEventIntMethod(int parameter) {
+            return null;
+        }
     }
 }

@@ -62,7 +62,7 @@ namespace Template.Nordemex
             //backend
             SaveOptionsChanges();
             //change state
-            ChangeSceneState(gameManager.gameSession.newGame ? SceneStates.landing : SceneStates.play);
+            ChangeSceneState(gameManager.gameSession.newGame ? SceneStates.menu : SceneStates.play);
         }
 
         public void ExitButtonClicked()

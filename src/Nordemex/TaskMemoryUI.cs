@@ -229,7 +229,7 @@ namespace Template.Nordemex
 
         public Sprite ReturnMemoryButtonSprite(MemoryButtonState memoryButtonState, int matchId)
         {
-            return memoryButtonState == MemoryButtonState.inactive ? settings.memoryButtonClosed :
+            return memoryButtonState == MemoryButtonState.closed ? settings.memoryButtonClosed :
                 memoryButtonState == MemoryButtonState.open ? settings.memoryButtonOpen :
                 memoryButtonState == MemoryButtonState.wrong ? settings.memoryButtonWrong :
                 memoryButtonState == MemoryButtonState.correct ? ReturnMemoryButtonCorrectSet(matchId) : null;

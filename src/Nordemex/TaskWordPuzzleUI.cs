@@ -366,7 +366,7 @@ namespace Template.Nordemex
 
         private IEnumerator ShowAttemptResultSeq(bool correct, WordPuzzleWordItem wordItem)
         {
-            UpdateLettersState(correct ? WordLetterState.found : WordLetterState.fail, selectedLetters);
+            UpdateLettersState(correct ? WordLetterState.found : WordLetterState.wrong, selectedLetters);
 
             yield return new WaitForSeconds(settings.attemptFeedbackDelay);
 

@@ -209,6 +209,13 @@ namespace UnityEngine
             {
                 var c = base.CreateContract(objectType);
                 if (typeof(Object).IsAssignableFrom(objectType)) c.Converter = NameReference.Instance;
+                // Unity builds a serialized class without calling a constructor
+                else if (c is JsonObjectContract o && !objectType.IsAbstract && objectType.GetConstructor(Type.EmptyTypes) == null)
+                {
+                    o.OverrideCreator = null;
+                    o.DefaultCreator = () => System.Runtime.Serialization.FormatterServices.GetUninitializedObject(objectType);
+                    o.DefaultCreatorNonPublic = false;
+                }
                 return c;
             }
         }

@@ -66,9 +66,14 @@ namespace Host
             {
                 sceneContainer.Bind(type).FromInstance(AddSceneObject(type));
             }
+            // The sound sources that the scene's audio object holds
+            AudioManager audioManager = scene.GetComponentInChildren<AudioManager>(true);
+            audioManager.musicSource = audioManager.gameObject.AddComponent<AudioSource>();
+            audioManager.effectSource = audioManager.gameObject.AddComponent<AudioSource>();
+            audioManager.ambientSource = audioManager.gameObject.AddComponent<AudioSource>();
+            audioManager.uiSource = audioManager.gameObject.AddComponent<AudioSource>();
             sceneContainer.Bind(typeof(TransitionPanel)).WithId("transitionPanel").FromInstance(AddSceneObject(typeof(TransitionPanel)));
 
-            sceneContainer.InjectGameObject(scene);
             sceneContainer.ResolveRoots();
             Debug.Log("Scene container built");
 
@@ -76,7 +81,7 @@ namespace Host
 
             foreach (IInitializable initializable in sceneContainer.ResolveAll<IInitializable>())
             {
-                initializable.Initialize();
+                Run(initializable.Initialize);
             }
             tickables = sceneContainer.ResolveAll<ITickable>();
             fixedTickables = sceneContainer.ResolveAll<IFixedTickable>();
@@ -100,14 +105,27 @@ namespace Host
             return (MonoBehaviour)gameObject.AddComponent(type);
         }
 
+        // An exception is logged and the game goes on, as the engine does with one from a script
+        static void Run(Action call)
+        {
+            try
+            {
+                call();
+            }
+            catch (Exception exception)
+            {
+                Debug.LogException(exception);
+            }
+        }
+
         // Runs frames until Application.Quit or the count; returns the frames run
         public int RunFrames(int count)
         {
             int frame = 0;
             for (; frame < count && !EngineLoop.quitRequested; frame++)
             {
-                fixedTickables.ForEach(fixedTickable => fixedTickable.FixedTick());
-                tickables.ForEach(tickable => tickable.Tick());
+                fixedTickables.ForEach(fixedTickable => Run(fixedTickable.FixedTick));
+                tickables.ForEach(tickable => Run(tickable.Tick));
                 EngineLoop.Frame();
             }
             return frame;

@@ -246,8 +246,12 @@ namespace Zenject
                 else
                 {
                     var method = (MethodInfo)member;
-                    method.Invoke(injectable, method.GetParameters()
-                        .Select(p => ResolveFor(p.ParameterType, p.GetCustomAttribute<InjectAttribute>()?.Id, type)).ToArray());
+                    var arguments = method.GetParameters()
+                        .Select(p => ResolveFor(p.ParameterType, p.GetCustomAttribute<InjectAttribute>()?.Id, type)).ToArray();
+                    // An exception inside an inject method (a scene reference left unwired) is logged, as the engine
+                    // logs one from a script, and the object stays bound
+                    try { method.Invoke(injectable, arguments); }
+                    catch (TargetInvocationException exception) { Debug.LogException(exception.InnerException); }
                 }
             }
         }

@@ -223,7 +223,10 @@ namespace Template.Nordemex
             {
                 toggleGroup = GetComponentInChildren<ToggleGroup>();
             }
-            answerToggles = answerParent.GetComponentsInChildren<DecisionTreeToggle>().ToList();
+            if (!answerToggles.Any())
+            {
+                answerToggles = answerParent.GetComponentsInChildren<DecisionTreeToggle>().ToList();
+            }
         }
 
     }

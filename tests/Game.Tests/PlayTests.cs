@@ -1,0 +1,354 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Host;
+using Newtonsoft.Json;
+using Template.Client;
+using Template.Helpers;
+using Template.Nordemex;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // A returning player plays the tasks of unit 101 from its room items, in the game as the host joins it
+    public class PlayTests : GameTest
+    {
+        GameHost host;
+        readonly TaskManager.Settings tasks;
+        readonly LoginManager login;
+        readonly TaskManager taskManager;
+        readonly SceneStateManager sceneStateManager;
+
+        T Get<T>() => host.sceneContainer.Resolve<T>();
+        string SavedText => File.ReadAllText(Path.Combine(dataPath, "player"));
+        UserSavedData Saved => JsonConvert.DeserializeObject<UserSavedData>(SavedText);
+        string Points => Get<SavePanel>().pointsTxt.text;
+
+        static T Add<T>(Component parent) where T : Component => (T)Add(parent, typeof(T));
+
+        static Component Add(Component parent, Type type)
+        {
+            GameObject child = new GameObject(type.Name);
+            child.transform.SetParent(parent.transform);
+            return type == typeof(Transform) ? child.transform : child.AddComponent(type);
+        }
+
+        // Gives a component the UI children that its empty fields name, as a scene wires them
+        static T Wire<T>(T component) where T : Component
+        {
+            foreach (FieldInfo field in component.GetType().GetFields().Where(field => field.GetValue(component) == null))
+            {
+                Type type = field.FieldType;
+                if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(ClearChildren) || typeof(UIBehaviour).IsAssignableFrom(type) && !type.IsAbstract)
+                {
+                    Component child = Wire(Add(component, type == typeof(GameObject) ? typeof(Transform) : type));
+                    field.SetValue(component, type == typeof(GameObject) ? child.gameObject : child);
+                }
+            }
+            return component;
+        }
+
+        static List<T> Children<T>(Component parent, int count) where T : Component => Enumerable.Range(0, count).Select(i => Wire(Add<T>(parent))).ToList();
+
+        // The component that a factory's placeholder prefab carries
+        static T Prefab<T>(GameObject prefab) where T : Component => Wire(prefab.AddComponent<T>());
+
+        // A menu panel whose items each carry a button and an input field
+        MenuPanel Panel(string description, params string[] items)
+        {
+            MenuPanel panel = new GameObject(description).AddComponent<MenuPanel>();
+            panel.description = description;
+            foreach (string item in items)
+            {
+                Add<Button>(panel).gameObject.AddComponent<TMP_InputField>().gameObject.AddComponent<MenuPanelItem>().description = item;
+            }
+            host.sceneContainer.InjectGameObject(panel.gameObject);
+            Get<MenuManager>().menuPanels.Add(panel);
+            return panel;
+        }
+
+        public PlayTests()
+        {
+            host = new GameHost();
+            host.Build();
+            GameSettings gameSettings = host.gameSettingsInstaller.gameSettings;
+            tasks = gameSettings.taskManagerSettings;
+            login = Get<LoginManager>();
+            taskManager = Wire(Get<TaskManager>());
+            sceneStateManager = Get<SceneStateManager>();
+
+            Panel("levelSelection", "backButton", "finalResultButton");
+            Panel("options", "exitLevelButton");
+            Get<AudioManager>().musicSource = Add<AudioSource>(Get<AudioManager>());
+            Get<Timer>().miliseconds = true;
+            Get<Timer>().TimeUpEvents.AddListener(Wire(Get<PlayManager>()).TimeUp);
+            Wire(Get<SavePanel>()).settings = new Template.Nordemex.Settings { scoreVarLocaleKey = "task-score-var", lowScore = 2, mediumScore = 4 };
+            Wire(Get<ResultPanel>());
+            Wire(Get<FinalResultPanel>());
+            Prefab<ResultItem>(gameSettings.resultPanelSettings.resultItemPrefab);
+            Prefab<FinalResultItem>(gameSettings.finalResultPanelSettings.resultItemPrefab);
+            Prefab<DialogueItem>(gameSettings.dialogueUISettings.dialogueItemPrefab);
+            // The map's rooms: unit 101 and the final interview 102
+            Transform row = new GameObject("row").transform;
+            Get<LevelManager>().rows.Add(row);
+            foreach (int unitId in new[] { 101, 102 })
+            {
+                Unit.Settings unit = Wire(Add<Unit>(row)).settings;
+                unit.unitId = unitId;
+                unit.categoryId = unitId % 10;
+            }
+            host.sceneContainer.InjectGameObject(row.gameObject);
+
+            // Logged in, with an avatar and a mentor, the player opens unit 101 on the map
+            login.activeUsername = "player";
+            login.ResetUserData();
+            login.activeUserData.userSaveJson.avatarId = 1;
+            login.activeUserData.userSaveJson.showIntro = false;
+            login.activeUserData.userSaveJson.mentor = "Anna";
+            login.SaveActiveUserData();
+            sceneStateManager.ChangeState(SceneStates.levelSelection);
+            Get<LevelManager>().units[0].ButtonClicked();
+        }
+
+        // Sets up the task UI prefab of setType, clicks the room item of taskId and closes the task's intro
+        T Play<T>(string setType, int taskId, Action<T> setUp = null) where T : TaskGenericUI
+        {
+            T prefab = Prefab<T>(tasks.ReturnTaskPrefab(setType).gameObject);
+            setUp?.Invoke(prefab);
+            RoomItem roomItem = new GameObject("RoomItem").AddComponent<RoomItem>();
+            roomItem.Init(Get<TaskSelectionUI>());
+            roomItem.settings.roomItemSet = new RoomItemSet { taskId = taskId };
+            roomItem.settings.taskSaveData = login.activeUserData.progressData.ReturnNodeById(101).ReturnLessonById(taskId);
+            roomItem.ItemButtonClicked();
+            Assert.Equal(SceneStates.play, sceneStateManager.CurrentState);
+            Get<IntroTaskPanel>().OkButtonClicked();
+            return taskManager.taskParent.GetComponentInChildren<T>();
+        }
+
+        TaskTrueFalseUI PlayTrueFalse() => Play<TaskTrueFalseUI>("TrueFalseSet", 11, prefab =>
+        {
+            prefab.answerToggles = Children<AnswerToggle>(prefab, 2);
+            prefab.answerToggles[0].buttonNameLocaleKey = "true";
+            prefab.answerToggles[1].buttonNameLocaleKey = "false";
+        });
+
+        // Picks a right or wrong answer of the shown question and goes on to the next one
+        void Answer(TaskGenericUI ui, params bool[] rights)
+        {
+            foreach (bool right in rights)
+            {
+                AnswerToggle answer = ui.GetComponentsInChildren<AnswerToggle>().First(item => item.isCorrect == right);
+                answer.toggle.isOn = true;
+                answer.OnToggleClicked(true);
+                ui.ContinueButtonClicked();
+                host.RunFrames(70);
+            }
+        }
+
+        [Fact]
+        public void TrueFalseIsScoredThenSavedWithTheMentorsBandAndEachQuestionsFeedback()
+        {
+            Answer(PlayTrueFalse(), true, false, true);
+
+            Assert.Equal("4 of 6 points", Points);
+            Assert.Equal("Good work! A little more practice and you'll master it.", Get<DialogueUI>().dialogueItems.Single().dialogueTxt.text);
+            taskManager.SaveButtonClicked();
+            ResultItem[] results = Get<ResultPanel>().restultItemParent.GetComponentsInChildren<ResultItem>();
+            Assert.Equal(new[] { "Right:", "It is ", "Right:" }, results.Select(item => item.feedbackTxt.text.Substring(0, 6)));
+
+            taskManager.CloseResultsButtonClicked();
+            Assert.Equal(SceneStates.levelSelection, sceneStateManager.CurrentState);
+            GameProgress saved = Saved.progressData.ReturnNodeById(101).ReturnLessonById(11).game;
+            Assert.Equal("completed", saved.gameState);
+            Assert.Equal(4, saved.stars);
+        }
+
+        [Fact]
+        public void MultipleChoiceScoresEachRightAnswer()
+        {
+            TaskMultipleChoiceUI ui = Play<TaskMultipleChoiceUI>("MultipleChoiceSet", 12, prefab => prefab.answerToggles = Children<AnswerToggle>(prefab, 3));
+            Answer(ui, false, true, false);
+
+            Assert.Equal("2 of 6 points", Points);
+            Assert.Equal(new[] { false, true, false }, ((MultipleChoiceSet)ui.ReturnUsedDataSet()).questions.Select(item => item.playerAnswerCorrect));
+        }
+
+        [Fact]
+        public void DecisionTreeFollowsEachAnswersTargetAndScoresTheLastAnswer()
+        {
+            TaskDecisionTreeUI ui = Play<TaskDecisionTreeUI>("DecisionTreeSet", 13, prefab => prefab.answerToggles = Children<DecisionTreeToggle>(prefab, 2));
+            void Choose(string answer)
+            {
+                DecisionTreeToggle toggle = ui.GetComponentsInChildren<DecisionTreeToggle>().First(item => item.decisionTreeAnswer.answerText == answer);
+                toggle.toggle.isOn = true;
+                toggle.OnToggleClicked(true);
+                ui.ContinueButtonClicked();
+            }
+            Choose("That is not my department.");
+            Assert.Equal("The client asks to speak to someone who can help. What do you do?", ui.questionTxt.text);
+            Choose("Pass the call to the right colleague and explain the case.");
+            Assert.Equal("Good: the client reaches someone who can help.", ui.questionTxt.text);
+            ui.EndTaskButtonClicked();
+
+            Assert.Equal("4 of 6 points", Points);
+        }
+
+        [Fact]
+        public void MemoryClosesAWrongPairKeepsTheRightOnesAndGivesItsPointsWhenAllAreFound()
+        {
+            TaskMemoryUI ui = Play<TaskMemoryUI>("MemorySet", 14, prefab =>
+            {
+                prefab.memoryButtons = Children<MemoryButton>(prefab, 6);
+                prefab.memoryButtons.ForEach(button => button.button.gameObject.AddComponent<Image>());
+            });
+            // Buttons 2i and 2i+1 hold the two sides of pair i: 0 and 2 are no pair
+            foreach (string pair in new[] { "02", "01", "23", "45" })
+            {
+                ui.memoryButtons[pair[0] - '0'].OnButtonClicked();
+                ui.memoryButtons[pair[1] - '0'].OnButtonClicked();
+                host.RunFrames(240);
+                Assert.Equal(pair == "02" ? MemoryButtonState.closed : MemoryButtonState.correct, ui.memoryButtons[pair[1] - '0'].memoryButtonState);
+            }
+
+            Assert.Equal("6 of 6 points", Points);
+        }
+
+        [Fact]
+        public void DragScoresEachItemDroppedOnItsOwnZone()
+        {
+            Prefab<DragItem>(tasks.taskDragUISettings.dragItemPrefab);
+            Prefab<DropZoneItem>(tasks.taskDragUISettings.dropZoneItemPrefab);
+            TaskDragUI ui = Play<TaskDragUI>("DragSet", 15);
+            DragItem[] items = ui.dragParent.GetComponentsInChildren<DragItem>().OrderBy(item => item.matchId).ToArray();
+            DropZoneItem[] zones = ui.dropZoneParent.GetComponentsInChildren<DropZoneItem>().OrderBy(item => item.matchId).ToArray();
+            // Items 1 and 2 on each other's zone, 3 and 4 on their own
+            int[] zoneOfItem = { 1, 0, 2, 3 };
+            for (int i = 0; i < items.Length; i++)
+            {
+                zones[zoneOfItem[i]].OnDrop(new PointerEventData(null) { pointerDrag = items[i].gameObject });
+            }
+            host.RunFrames(70);
+
+            // A right match earns correctPoints and the next one correctPointsAlt
+            Assert.Equal("3 of 6 points", Points);
+            DragSet used = (DragSet)ui.ReturnUsedDataSet();
+            Assert.Equal(new[] { false, false, true, true }, used.answers.Select(item => item.isCorrect));
+            Assert.Equal("Keeps the accounts", used.answers[0].playerAnswer);
+        }
+
+        [Fact]
+        public void WordPuzzleFindsOnlyTheGridsWordsAndScoresThemWhenAllAreFound()
+        {
+            Prefab<WordPuzzleLetterItem>(tasks.taskWordPuzzleUISettings.letterItemPrefab);
+            Prefab<WordPuzzleWordItem>(tasks.taskWordPuzzleUISettings.wordItemPrefab);
+            TaskWordPuzzleUI ui = Play<TaskWordPuzzleUI>("WordPuzzleSet", 16);
+            WordPuzzleLetterItem[] letters = ui.letterParent.GetComponentsInChildren<WordPuzzleLetterItem>();
+            PointerEventData pointer = new PointerEventData(null) { dragging = true };
+            // TEAM across, WG (no word), GOAL down, PLAN diagonally: cells as row and column
+            foreach (string line in new[] { "00 01 02 03", "10 11", "11 21 31 41", "12 23 34 45" })
+            {
+                WordPuzzleLetterItem[] cells = line.Split(' ').Select(cell => letters.Single(item => item.rowIndex == cell[0] - '0' && item.columnIndex == cell[1] - '0')).ToArray();
+                cells[0].OnPointerDown(pointer);
+                cells.Skip(1).ToList().ForEach(cell => cell.OnPointerEnter(pointer));
+                cells.Last().OnEndDrag(pointer);
+                host.RunFrames(150);
+                Assert.Equal(line == "10 11" ? WordLetterState.idle : WordLetterState.found, cells[1].state);
+            }
+
+            Assert.Equal("6 of 6 points", Points);
+        }
+
+        [Fact]
+        public void TimeUpEndsTheTaskWithoutSaving()
+        {
+            string saved = SavedText;
+            PlayTrueFalse();
+            for (int second = 0; second < 200 && !taskManager.timeUpPanel.activeSelf; second++)
+            {
+                EngineLoop.Frame(1f);
+            }
+            Assert.True(taskManager.timeUpPanel.activeSelf);
+
+            taskManager.TimeUpOkButtonClicked();
+            Assert.Equal(SceneStates.levelSelection, sceneStateManager.CurrentState);
+            Assert.Equal(saved, SavedText);
+            Assert.Equal("unlock", login.activeUserData.progressData.ReturnNodeById(101).ReturnLessonById(11).game.gameState);
+        }
+
+        void CompleteUnits(int taskStars, int interviewStars)
+        {
+            login.activeUserData.progressData.ReturnNodeById(101).lessons.ForEach(lesson => login.UpdateUserDataLevels(101, lesson.lessonId, taskStars, UnitStatus.completed));
+            login.UpdateUserDataLevels(102, 21, interviewStars, UnitStatus.completed);
+        }
+
+        [Fact]
+        public void CompletingAUnitSetsItsBonusAndCompletingALevelUnlocksTheNext()
+        {
+            // A level 2 after level 1 (the shipped progress has level 1 only)
+            ProgressData progress = login.activeUserData.progressData;
+            progress.nodes.Add(new NodeProgress { nodeId = 201, nodeState = "locked", lessons = { new LessonProgress { lessonId = 31, game = new GameProgress() } } });
+            CompleteUnits(4, 9);
+
+            // 44 of unit 101's 66 points: 67%
+            Assert.Equal("silver", progress.ReturnNodeById(101).bonusType);
+            Assert.Equal("completed", progress.ReturnNodeById(101).nodeState);
+            Assert.Equal("unlock", progress.ReturnNodeById(201).nodeState);
+            Assert.Equal("incomplete", login.activeUserData.userSaveJson.gameStatus);
+        }
+
+        [Theory]
+        [InlineData(4, 9, 56, "pass")]
+        [InlineData(4, 3, 50, "fail")]
+        [InlineData(2, 9, 32, "fail")]
+        public void ACompletedGamePassesWithEnoughPointsAndEnoughInterviewPoints(int taskStars, int interviewStars, int total, string result)
+        {
+            CompleteUnits(taskStars, interviewStars);
+            Assert.Equal("completed", Saved.userSaveJson.gameStatus);
+            sceneStateManager.ButtonClicked("finalResultButton");
+
+            // Unit 101's points, its badge (silver 3, bronze 1) and the interview's points
+            Assert.True(Get<FinalResultPanel>().gameObject.activeSelf);
+            Assert.Equal(total, Get<FinalResultPanel>().userFinalScore);
+            Assert.Equal(result, Saved.userSaveJson.gameResult);
+        }
+
+        [Fact]
+        public void ResetFromTheFinalResultsSavesANewPlayersProgressAndReturnsToTheLogin()
+        {
+            CompleteUnits(4, 9);
+            sceneStateManager.ButtonClicked("finalResultButton");
+            Add<CustomDropdownList>(Panel("login", "usernameInput", "passwordInput", "userList").menuPanelItems[2]);
+
+            Get<FinalResultPanel>().ConfirmResetButtonClicked();
+            Assert.Equal(SceneStates.login, sceneStateManager.CurrentState);
+            Assert.False(Get<FinalResultPanel>().gameObject.activeSelf);
+            Assert.Equal("incomplete", Saved.userSaveJson.gameStatus);
+            Assert.All(Saved.progressData.nodes.SelectMany(node => node.lessons), lesson => Assert.Equal("unlock", lesson.game.gameState));
+        }
+
+        [Fact]
+        public void SoundVolumesSetInOptionsAreSavedAndReadBackAtTheNextStart()
+        {
+            PlayTrueFalse();
+            sceneStateManager.ButtonClicked("optionsButton");
+            Assert.Equal(SceneStates.options, sceneStateManager.CurrentState);
+            Get<OptionsGUI>().MusicSliderValueChanged(0.25f);
+            Get<OptionsGUI>().SfxSliderValueChanged(0.5f);
+            sceneStateManager.ButtonClicked("resumeButton");
+            Assert.Equal(SceneStates.play, sceneStateManager.CurrentState);
+
+            EngineLoop.Reset();
+            host = new GameHost();
+            host.Build();
+            SoundSettings sound = host.gameSettingsInstaller.helpersSettings.soundSettings;
+            Assert.Equal(0.25f, sound.musicVolume);
+            Assert.Equal(0.5f, sound.effectsVolume);
+        }
+    }
+}

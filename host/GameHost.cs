@@ -52,6 +52,7 @@ namespace Host
             GameObject projectContext = new GameObject("ProjectContext");
             Install(projectContainer, clientSettingsInstaller, projectSettingsInstaller,
                 projectContext.AddComponent<Template.Client.ProjectInstaller>(), projectContext.AddComponent<Template.Nordemex.ProjectInstaller>());
+            projectContainer.ResolveRoots();
             Debug.Log("Project container built");
 
             sceneContainer = new DiContainer(projectContainer);
@@ -95,7 +96,6 @@ namespace Host
                 container.Inject(installer);
                 installer.InstallBindings();
             }
-            container.ResolveRoots();
         }
 
         MonoBehaviour AddSceneObject(Type type)

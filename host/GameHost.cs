@@ -1,7 +1,7 @@
 // The engine's part of the game's start, as Unity's project and scene contexts would play it: load the
 // settings assets, build the project container and the scene container under it from the game's installers,
 // create the scene's MonoBehaviours on new GameObjects and bind them, inject, initialize, then run frames.
-// Engine scenes are not written, so the UI that a scene would wire stays empty.
+// Engine scenes are not written, so the UI that a scene would wire stays empty (a test wires it between Load and Start).
 using System;
 using System.Collections.Generic;
 using Template.Helpers;
@@ -48,6 +48,13 @@ namespace Host
 
         public void Build()
         {
+            Load();
+            Start();
+        }
+
+        // Builds the containers and binds the scene's objects, not yet injected, as a loaded scene holds them
+        public void Load()
+        {
             projectContainer = new DiContainer();
             GameObject projectContext = new GameObject("ProjectContext");
             Install(projectContainer, clientSettingsInstaller, projectSettingsInstaller,
@@ -74,7 +81,11 @@ namespace Host
             audioManager.ambientSource = audioManager.gameObject.AddComponent<AudioSource>();
             audioManager.uiSource = audioManager.gameObject.AddComponent<AudioSource>();
             sceneContainer.Bind(typeof(TransitionPanel)).WithId("transitionPanel").FromInstance(AddSceneObject(typeof(TransitionPanel)));
+        }
 
+        // Injects the scene's objects, activates the scene and initializes
+        public void Start()
+        {
             sceneContainer.ResolveRoots();
             Debug.Log("Scene container built");
 

@@ -8,7 +8,7 @@ namespace Template.Nordemex
 {
     /// <summary>
     /// Language picker: one LanguageItem per language that Localization loaded. Choosing one
-    /// selects its locale, closes the panel and tells the scene state ("LanguageSelected").
+    /// selects its locale and the content's language, closes the panel and tells the scene state ("LanguageSelected").
     /// </summary>
     public class LanguagePanel : MonoBehaviour
     {
@@ -29,15 +29,17 @@ namespace Template.Nordemex
         private AudioManager audioManager;
         private SceneStateManager sceneStateManager;
         private LanguageItem.Factory languageItemFactory;
+        private DataManager dataManager;
 
         [Inject]
-        public void Construct(Settings settings, Localization localization, AudioManager audioManager, SceneStateManager sceneStateManager, LanguageItem.Factory languageItemFactory)
+        public void Construct(Settings settings, Localization localization, AudioManager audioManager, SceneStateManager sceneStateManager, LanguageItem.Factory languageItemFactory, DataManager dataManager)
         {
             this.settings = settings;
             this.localization = localization;
             this.audioManager = audioManager;
             this.sceneStateManager = sceneStateManager;
             this.languageItemFactory = languageItemFactory;
+            this.dataManager = dataManager;
         }
 
         public void ShowPanel(bool enable)
@@ -78,6 +80,7 @@ namespace Template.Nordemex
 
             audioManager.PlayEffectClip(0, settings.clickSfx);
             localization.SelectLocale(languageItem.languageCode);
+            dataManager.settings.language = languageItem.languageCode;
             ShowPanel(false);
             sceneStateManager.PlayerEvents("LanguageSelected");
         }

@@ -174,7 +174,7 @@ namespace Template.Nordemex
 
         public void SaveUserSavedData(UserSavedData userSavedData)
         {
-            saveUtility.settings.userDataFileName = ReturnActiveUserName();
+            saveUtility.settings.userDataFileName = ReturnActiveUserName() ?? saveUtility.settings.userDataFileName;
             saveUtility.Save(userSavedData, SaveFileType.userData, settings.debugOn);
         }
 

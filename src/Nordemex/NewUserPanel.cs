@@ -112,7 +112,7 @@ namespace Template.Nordemex
         {
             audioManager.PlayEffectClip(0, settings.clickSfx);
 
-            if (!loginManager.UserExists(usernameInputField.text))
+            if (!loginManager.UserExists(usernameInputField.text.Trim()))
             {
                 if (okButtonClosesPanel)
                     ShowPanel(false);

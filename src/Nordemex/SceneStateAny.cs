@@ -320,6 +320,7 @@ namespace Template.Nordemex
 
         public virtual void LogoutPlayer()
         {
+            ShowConnectingPanel(false);
             menuEvents.LogoutPlayer();
         }
 

@@ -43,6 +43,9 @@ namespace Template.Nordemex {
             public string yesButton;
             public string noButton;
             public string leaderboardButton;
+            public string retryNetworkButton;
+            public string logoutNetworkButton;
+            public string retryCallButton;
         }
 
         [Inject]
@@ -219,6 +222,9 @@ namespace Template.Nordemex {
                 description == settings.yesButton ? YesButtonClicked :
                 description == settings.noButton ? NoButtonClicked :
                 description == settings.leaderboardButton ? LeaderboardButtonClicked :
+                description == settings.retryNetworkButton ? RetryNetworkButtonClicked :
+                description == settings.logoutNetworkButton ? LogoutNetworkButtonClicked :
+                description == settings.retryCallButton ? RetryCallButtonClicked :
                 description == settings.exitButton ? ExitButtonClicked :
                 (MenuEvent)null;
         }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Networking, UnityEngine.Ping): UnityWebRequest doing real HTTP with
-// HttpClient on a background task (isDone turns true when it ends) and Ping doing a real ICMP echo.
+// HttpClient on a background task (isDone turns true when it ends) and Ping doing a real ICMP echo (isDone turns
+// true only on a reply, as Unity's never completes for an address that doesn't answer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,11 +25,14 @@ namespace UnityEngine
                     using (var ping = new System.Net.NetworkInformation.Ping())
                     {
                         var reply = await ping.SendPingAsync(address, 1000);
-                        if (reply.Status == System.Net.NetworkInformation.IPStatus.Success) ms = (int)reply.RoundtripTime;
+                        if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                        {
+                            ms = (int)reply.RoundtripTime;
+                            done = true;
+                        }
                     }
                 }
                 catch (Exception) { }
-                done = true;
             });
         }
 

@@ -17,65 +17,19 @@ using Xunit;
 namespace Game.Tests
 {
     // A returning player plays the tasks of unit 101 from its room items, in the game as the host joins it
-    public class PlayTests : GameTest
+    public class PlayTests : SceneTest
     {
-        GameHost host;
         readonly TaskManager.Settings tasks;
         readonly LoginManager login;
         readonly TaskManager taskManager;
         readonly SceneStateManager sceneStateManager;
 
-        T Get<T>() => host.sceneContainer.Resolve<T>();
         string SavedText => File.ReadAllText(Path.Combine(dataPath, "player"));
         UserSavedData Saved => JsonConvert.DeserializeObject<UserSavedData>(SavedText);
         string Points => Get<SavePanel>().pointsTxt.text;
 
-        static T Add<T>(Component parent) where T : Component => (T)Add(parent, typeof(T));
-
-        static Component Add(Component parent, Type type)
-        {
-            GameObject child = new GameObject(type.Name);
-            child.transform.SetParent(parent.transform);
-            return type == typeof(Transform) ? child.transform : child.AddComponent(type);
-        }
-
-        // Gives a component the UI children that its empty fields name, as a scene wires them
-        static T Wire<T>(T component) where T : Component
-        {
-            foreach (FieldInfo field in component.GetType().GetFields().Where(field => field.GetValue(component) == null))
-            {
-                Type type = field.FieldType;
-                if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(ClearChildren) || typeof(UIBehaviour).IsAssignableFrom(type) && !type.IsAbstract)
-                {
-                    Component child = Wire(Add(component, type == typeof(GameObject) ? typeof(Transform) : type));
-                    field.SetValue(component, type == typeof(GameObject) ? child.gameObject : child);
-                }
-            }
-            return component;
-        }
-
-        static List<T> Children<T>(Component parent, int count) where T : Component => Enumerable.Range(0, count).Select(i => Wire(Add<T>(parent))).ToList();
-
-        // The component that a factory's placeholder prefab carries
-        static T Prefab<T>(GameObject prefab) where T : Component => Wire(prefab.AddComponent<T>());
-
-        // A menu panel whose items each carry a button and an input field
-        MenuPanel Panel(string description, params string[] items)
-        {
-            MenuPanel panel = new GameObject(description).AddComponent<MenuPanel>();
-            panel.description = description;
-            foreach (string item in items)
-            {
-                Add<Button>(panel).gameObject.AddComponent<TMP_InputField>().gameObject.AddComponent<MenuPanelItem>().description = item;
-            }
-            host.sceneContainer.InjectGameObject(panel.gameObject);
-            Get<MenuManager>().menuPanels.Add(panel);
-            return panel;
-        }
-
         public PlayTests()
         {
-            host = new GameHost();
             host.Build();
             GameSettings gameSettings = host.gameSettingsInstaller.gameSettings;
             tasks = gameSettings.taskManagerSettings;
@@ -167,6 +121,21 @@ namespace Game.Tests
             GameProgress saved = Saved.progressData.ReturnNodeById(101).ReturnLessonById(11).game;
             Assert.Equal("completed", saved.gameState);
             Assert.Equal(4, saved.stars);
+        }
+
+        [Fact]
+        public void TheChosenLanguageReachesTheTaskContent()
+        {
+            // Español chosen in the language panel, then the map entered again, as after the login
+            LanguagePanel languagePanel = Wire(Get<LanguagePanel>());
+            languagePanel.ShowPanel(true);
+            languagePanel.languageItems.Single(item => item.languageCode == "es").ButtonClicked();
+            sceneStateManager.ChangeState(SceneStates.levelSelection);
+
+            TaskTrueFalseUI ui = PlayTrueFalse();
+            Assert.StartsWith("Decide si cada frase", ((TrueFalseSet)ui.ReturnUsedDataSet()).introText);
+            Assert.Contains(ui.questionTxt.text, new[] { "Llegar puntual a las reuniones muestra respeto por tus compañeros.", "Nunca debes pedir ayuda a un compañero.",
+                "Un breve resumen después de una reunión ayuda a todos a recordar las decisiones." });
         }
 
         [Fact]

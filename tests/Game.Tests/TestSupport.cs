@@ -1,6 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Host;
+using Template.Helpers;
+using Template.Nordemex;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in keeps one world of objects, so tests run one at a time.
@@ -38,5 +47,68 @@ namespace Game.Tests
                 Directory.Delete(dataPath, true);
             }
         }
+    }
+
+    /// <summary>
+    /// The game as the host joins it, with what a scene holds supplied by the test: menu panels and their items,
+    /// the UI children that a component's fields name, the components of a factory's placeholder prefab.
+    /// </summary>
+    public abstract class SceneTest : GameTest
+    {
+        protected GameHost host = new GameHost();
+
+        protected T Get<T>() => host.sceneContainer.Resolve<T>();
+        protected SceneStateManager States => Get<SceneStateManager>();
+
+        // A scene object between the host's Load and Start, wired before it is injected
+        protected T SceneObject<T>() where T : Component => Wire(host.scene.GetComponentInChildren<T>(true));
+
+        protected static T Add<T>(Component parent) where T : Component => (T)Add(parent, typeof(T));
+
+        static Component Add(Component parent, Type type)
+        {
+            GameObject child = new GameObject(type.Name);
+            child.transform.SetParent(parent.transform);
+            return type == typeof(Transform) ? child.transform : child.AddComponent(type);
+        }
+
+        // Gives a component the UI children that its empty fields name, as a scene wires them
+        protected static T Wire<T>(T component) where T : Component
+        {
+            foreach (FieldInfo field in component.GetType().GetFields().Where(field => field.GetValue(component) == null))
+            {
+                Type type = field.FieldType;
+                if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(ClearChildren) || typeof(UIBehaviour).IsAssignableFrom(type) && !type.IsAbstract)
+                {
+                    Component child = Wire(Add(component, type == typeof(GameObject) ? typeof(Transform) : type));
+                    field.SetValue(component, type == typeof(GameObject) ? child.gameObject : child);
+                }
+            }
+            return component;
+        }
+
+        protected static List<T> Children<T>(Component parent, int count) where T : Component => Enumerable.Range(0, count).Select(i => Wire(Add<T>(parent))).ToList();
+
+        // The component that a factory's placeholder prefab carries
+        protected static T Prefab<T>(GameObject prefab) where T : Component => Wire(prefab.AddComponent<T>());
+
+        // A menu panel whose items each carry a button, an input field and a text
+        protected MenuPanel Panel(string description, params string[] items)
+        {
+            MenuPanel panel = new GameObject(description).AddComponent<MenuPanel>();
+            panel.description = description;
+            foreach (string item in items)
+            {
+                GameObject itemObject = Add<Button>(panel).gameObject;
+                itemObject.AddComponent<TMP_InputField>();
+                itemObject.AddComponent<TextMeshProUGUI>();
+                itemObject.AddComponent<MenuPanelItem>().description = item;
+            }
+            host.sceneContainer.InjectGameObject(panel.gameObject);
+            Get<MenuManager>().menuPanels.Add(panel);
+            return panel;
+        }
+
+        protected TMP_InputField Item(MenuPanel panel, string item) => panel.menuPanelItems.Single(menuItem => menuItem.description == item).GetComponent<TMP_InputField>();
     }
 }

@@ -53,7 +53,7 @@ namespace Game.Tests
             Get<LevelManager>().rows.Add(row);
             foreach (int unitId in new[] { 101, 102 })
             {
-                Unit.Settings unit = Wire(Add<Unit>(row)).settings;
+                Unit.Settings unit = Add<Unit>(row).settings;
                 unit.unitId = unitId;
                 unit.categoryId = unitId % 10;
             }

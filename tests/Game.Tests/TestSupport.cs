@@ -60,16 +60,27 @@ namespace Game.Tests
         protected T Get<T>() => host.sceneContainer.Resolve<T>();
         protected SceneStateManager States => Get<SceneStateManager>();
 
-        // A scene object between the host's Load and Start, wired before it is injected
-        protected T SceneObject<T>() where T : Component => Wire(host.scene.GetComponentInChildren<T>(true));
+        // Loads the scene and gives each of its objects the UI children that its fields name, before they are injected
+        protected void LoadScene()
+        {
+            host.Load();
+            foreach (MonoBehaviour behaviour in host.scene.GetComponentsInChildren<MonoBehaviour>(true).Where(behaviour => GameHost.SceneBehaviours.Contains(behaviour.GetType())))
+            {
+                Wire(behaviour);
+            }
+        }
 
+        // A child carrying a new component, wired before it wakes
         protected static T Add<T>(Component parent) where T : Component => (T)Add(parent, typeof(T));
 
         static Component Add(Component parent, Type type)
         {
             GameObject child = new GameObject(type.Name);
+            child.SetActive(false);
             child.transform.SetParent(parent.transform);
-            return type == typeof(Transform) ? child.transform : child.AddComponent(type);
+            Component component = type == typeof(Transform) ? child.transform : Wire(child.AddComponent(type));
+            child.SetActive(true);
+            return component;
         }
 
         // Gives a component the UI children that its empty fields name, as a scene wires them
@@ -80,14 +91,14 @@ namespace Game.Tests
                 Type type = field.FieldType;
                 if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(ClearChildren) || typeof(UIBehaviour).IsAssignableFrom(type) && !type.IsAbstract)
                 {
-                    Component child = Wire(Add(component, type == typeof(GameObject) ? typeof(Transform) : type));
+                    Component child = Add(component, type == typeof(GameObject) ? typeof(Transform) : type);
                     field.SetValue(component, type == typeof(GameObject) ? child.gameObject : child);
                 }
             }
             return component;
         }
 
-        protected static List<T> Children<T>(Component parent, int count) where T : Component => Enumerable.Range(0, count).Select(i => Wire(Add<T>(parent))).ToList();
+        protected static List<T> Children<T>(Component parent, int count) where T : Component => Enumerable.Range(0, count).Select(i => Add<T>(parent)).ToList();
 
         // The component that a factory's placeholder prefab carries
         protected static T Prefab<T>(GameObject prefab) where T : Component => Wire(prefab.AddComponent<T>());

@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Host;
+using Server;
+using Template.Client;
+using Template.Core;
+using Template.Helpers;
+using Template.Nordemex;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The login state and the menu, with the panels that the scene holds, offline and against the server stand-in
+    public class LoginTests : SceneTest
+    {
+        GameServer server;
+        MenuPanel loginPanel, menuPanel;
+
+        CommManager.Settings Comm => host.clientSettingsInstaller.commManagerSettings;
+        bool Active(string panel) => Get<MenuManager>().IsPanelActive(panel);
+        bool ConnectingShown => Get<ConnectingPanel>().gameObject.activeSelf;
+        NetStatusPanel NetStatus => Get<NetStatusPanel>();
+
+        public override void Dispose()
+        {
+            server?.Dispose();
+            base.Dispose();
+        }
+
+        // The client pointed at a server stand-in on a free port of this machine
+        void Online()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            server = new GameServer(port, Path.Combine(AppContext.BaseDirectory, "users.json"));
+            server.Start();
+            Comm.offlineMode = false;
+            Comm.ReturnSelectedServerSet().baseUrl = "http://127.0.0.1:" + port + "/";
+        }
+
+        // Loads the scene, supplies the login and menu panels and the net-status panel's buttons, then starts the game
+        void Start(Action<GameHost> configure = null)
+        {
+            configure?.Invoke(host);
+            LoadScene();
+            loginPanel = Panel("login", "usernameInput", "passwordInput", "userList", "loginButton", "newUserButton", "exitButton");
+            Add<CustomDropdownList>(loginPanel.menuPanelItems[2]).settings.itemPrefab = Prefab<CustomDropdownItem>(new GameObject("item")).gameObject;
+            Panel("loginFailed", "failedLoginOkButton");
+            menuPanel = Panel("menu", "playButton", "optionsButton", "helpButton", "leaderboardButton", "logoutButton", "exitButton", "userNameTxt");
+            Panel("helpPanel", "closeHelpButton");
+            Panel("confirmExitGame", "yesButton", "noButton");
+            Panel("options", "exitLevelButton");
+            NewUserPanel newUser = host.scene.GetComponentInChildren<NewUserPanel>(true);
+            newUser.usernameInputField.transform.SetParent(newUser.inputFieldParent);
+            Prefab<AvatarItem>(host.gameSettingsInstaller.gameSettings.avatarPanelSettings.avatarItemPrefab);
+            host.Start();
+        }
+
+        T Field<T>(MenuPanel panel, string item) where T : Component => panel.menuPanelItems.Single(menuItem => menuItem.description == item).GetComponent<T>();
+
+        void Type(string item, string text)
+        {
+            Field<TMP_InputField>(loginPanel, item).text = text;
+            States.InputFieldValueChanged(item);
+        }
+
+        void LogIn(string username, string password)
+        {
+            Type("usernameInput", username);
+            Type("passwordInput", password);
+            States.ButtonClicked("loginButton");
+        }
+
+        void RunUntil(Func<bool> done)
+        {
+            for (int frame = 0; frame < 2000 && !done(); frame++)
+            {
+                Thread.Sleep(5);
+                host.RunFrames(1);
+            }
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void OfflineLoginRefusesAWrongPasswordThenReachesTheMenuWithTheUserName()
+        {
+            Start();
+
+            LogIn("info", "wrong");
+            Assert.True(Active("loginFailed"));
+            Assert.Equal(SceneStates.login, States.CurrentState);
+
+            States.ButtonClicked("failedLoginOkButton");
+            LogIn("info", "12345");
+            Assert.Equal(SceneStates.menu, States.CurrentState);
+            Assert.Equal("info", Field<TextMeshProUGUI>(menuPanel, "userNameTxt").text);
+        }
+
+        [Fact]
+        public void OnlineLoginChecksTheVersionGetsATokenAndTheUserDetails()
+        {
+            Start(h => Online());
+
+            LogIn("info", "wrong");
+            RunUntil(() => Active("loginFailed"));
+            Assert.Equal(SceneStates.login, States.CurrentState);
+
+            States.ButtonClicked("failedLoginOkButton");
+            LogIn("info", "12345");
+            RunUntil(() => States.CurrentState == SceneStates.menu);
+            Assert.Equal(1001, Get<CommManager>().ReturnUserDetails().userId);
+            Assert.False(ConnectingShown);
+        }
+
+        [Fact]
+        public void ANewUserNeedsAValidNewNameAndAnAvatarAndIsSaved()
+        {
+            Start(h => h.gameSettingsInstaller.gameSettings.loginManagerSettings.useUserList = true);
+            NewUserPanel newUser = Get<NewUserPanel>();
+            TMP_InputField name = newUser.usernameInputField;
+            void Enter(string text)
+            {
+                States.ButtonClicked("newUserButton");
+                name.text = text;
+                newUser.InputFieldValueChanged("username");
+            }
+
+            Enter("A");
+            Assert.Equal(Get<Localization>().Txt("username-length"), newUser.feedbackTxt.text);
+            Assert.False(newUser.okButton.gameObject.activeSelf);
+            Enter("Ana?");
+            Assert.Equal(Get<Localization>().Txt("username-not-valid"), newUser.feedbackTxt.text);
+
+            Enter("Ana");
+            newUser.OkButtonClicked();
+            AvatarPanel avatars = Get<AvatarPanel>();
+            avatars.avatarItems[1].ButtonClicked();
+            avatars.OkButtonClicked();
+            Assert.Equal(SceneStates.menu, States.CurrentState);
+            Assert.Equal("Ana", Get<LoginManager>().ReturnActiveUserName());
+            Assert.Contains("\"Ana\"", File.ReadAllText(Path.Combine(dataPath, "userList")));
+            Assert.Contains("\"avatarId\":2", File.ReadAllText(Path.Combine(dataPath, "Ana")).Replace(" ", ""));
+
+            States.ButtonClicked("logoutButton");
+            Enter(" Ana");
+            newUser.OkButtonClicked();
+            Assert.Equal("Username: " + " Ana" + " already exists", newUser.feedbackTxt.text);
+            Assert.False(avatars.gameObject.activeSelf);
+        }
+    }
+}

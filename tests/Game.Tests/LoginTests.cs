@@ -58,6 +58,9 @@ namespace Game.Tests
             Panel("helpPanel", "closeHelpButton");
             Panel("confirmExitGame", "yesButton", "noButton");
             Panel("options", "exitLevelButton");
+            // The overlays start hidden, as the scene holds them
+            host.scene.GetComponentInChildren<ConnectingPanel>(true).gameObject.SetActive(false);
+            host.scene.GetComponentInChildren<NetStatusPanel>(true).gameObject.SetActive(false);
             NewUserPanel newUser = host.scene.GetComponentInChildren<NewUserPanel>(true);
             newUser.usernameInputField.transform.SetParent(newUser.inputFieldParent);
             Prefab<AvatarItem>(host.gameSettingsInstaller.gameSettings.avatarPanelSettings.avatarItemPrefab);
@@ -154,6 +157,84 @@ namespace Game.Tests
             newUser.OkButtonClicked();
             Assert.Equal("Username: " + " Ana" + " already exists", newUser.feedbackTxt.text);
             Assert.False(avatars.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheMenusButtonsOpenHelpAndOptionsLogOutAndExitWhenConfirmed()
+        {
+            Start();
+            LogIn("info", "12345");
+
+            States.ButtonClicked("helpButton");
+            Assert.True(Active("helpPanel"));
+            States.ButtonClicked("closeHelpButton");
+            Assert.False(Active("helpPanel"));
+
+            States.ButtonClicked("optionsButton");
+            Assert.Equal(SceneStates.options, States.CurrentState);
+            States.ButtonClicked("resumeButton");
+            Assert.Equal(SceneStates.menu, States.CurrentState);
+
+            States.ButtonClicked("logoutButton");
+            Assert.Equal(SceneStates.login, States.CurrentState);
+            Assert.True(Active("login"));
+
+            LogIn("info", "12345");
+            States.ButtonClicked("exitButton");
+            Assert.True(Active("confirmExitGame"));
+            Assert.Equal(1, host.RunFrames(1));
+            States.ButtonClicked("yesButton");
+            Assert.Equal(0, host.RunFrames(1));
+        }
+
+        [Fact]
+        public void WithNoPingReplyTheNetStatusPanelOffersRetryAndLogout()
+        {
+            Start(h =>
+            {
+                Online();
+                ServerSet serverSet = Comm.ReturnSelectedServerSet();
+                serverSet.pingBeforeCalls = true;
+                // No address: no reply comes
+                serverSet.ip = "";
+            });
+
+            LogIn("info", "12345");
+            Assert.True(ConnectingShown);
+            RunUntil(() => NetStatus.gameObject.activeSelf);
+            Assert.False(ConnectingShown);
+            Assert.True(NetStatus.retryNetworkButton.interactable && NetStatus.logoutNetworkButton.interactable);
+
+            States.ButtonClicked("retryNetworkButton");
+            Assert.True(ConnectingShown);
+            RunUntil(() => !ConnectingShown);
+            Assert.True(NetStatus.gameObject.activeSelf);
+
+            States.ButtonClicked("logoutNetworkButton");
+            Assert.Equal(SceneStates.login, States.CurrentState);
+            Assert.False(NetStatus.gameObject.activeSelf || ConnectingShown);
+            Assert.True(Active("login"));
+        }
+
+        [Fact]
+        public void TheMenuRetriesAFailedCallAndLogsOutPastTheAllowedAttempts()
+        {
+            Start(h => Online());
+            LogIn("info", "12345");
+            RunUntil(() => States.CurrentState == SceneStates.menu);
+            server.Dispose();
+
+            States.ButtonClicked("leaderboardButton");
+            // The shipped server set allows three attempts: the first call and two retries
+            for (int retry = 1; retry <= 3; retry++)
+            {
+                host.RunFrames(20);
+                Assert.Equal(SceneStates.menu, States.CurrentState);
+                Assert.True(ConnectingShown);
+                States.ButtonClicked("retryCallButton");
+            }
+            Assert.Equal(SceneStates.login, States.CurrentState);
+            Assert.False(ConnectingShown);
         }
     }
 }

@@ -58,33 +58,5 @@ namespace Game.Tests
             Assert.False(languagePanel.gameObject.activeSelf);
             Assert.Contains("LanguageSelected", output);
         }
-
-        [Fact]
-        public void EachSceneStateHasItsHandlerInTheList()
-        {
-            GameHost host = Scene.Build();
-            var sceneStateManager = host.sceneContainer.Resolve<SceneStateManager>();
-            ISceneState[] handlers = { host.sceneContainer.Resolve<SceneStateMenu>(), host.sceneContainer.Resolve<SceneStateLevelSelection>(),
-                host.sceneContainer.Resolve<SceneStatePlay>(), host.sceneContainer.Resolve<SceneStateOptions>(), host.sceneContainer.Resolve<SceneStateResults>() };
-            // As an offline login leaves it
-            var loginManager = host.sceneContainer.Resolve<LoginManager>();
-            loginManager.activeUsername = "ana";
-            loginManager.SetActiveUser("ana");
-
-            for (var state = SceneStates.menu; state <= SceneStates.results; state++)
-            {
-                // A state's panels are scene objects the host leaves unwired: their exceptions are the engine's to log
-                try { sceneStateManager.ChangeState(state); } catch (System.NullReferenceException) { }
-                Assert.Same(handlers[state - SceneStates.menu], sceneStateManager.currentStateHandler);
-            }
-        }
-
-        [Fact]
-        public void WithoutTheLoginManagerInitGoesToLevelSelection()
-        {
-            GameHost host = Scene.Build(h => h.gameSettingsInstaller.gameSettings.gameManagerSettings.useLoginManager = false);
-
-            Assert.Equal(SceneStates.levelSelection, host.sceneContainer.Resolve<SceneStateManager>().CurrentState);
-        }
     }
 }

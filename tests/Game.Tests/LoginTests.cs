@@ -20,7 +20,6 @@ namespace Game.Tests
     public class LoginTests : SceneTest
     {
         GameServer server;
-        MenuPanel loginPanel, menuPanel;
 
         CommManager.Settings Comm => host.clientSettingsInstaller.commManagerSettings;
         bool Active(string panel) => Get<MenuManager>().IsPanelActive(panel);
@@ -44,27 +43,6 @@ namespace Game.Tests
             server.Start();
             Comm.offlineMode = false;
             Comm.ReturnSelectedServerSet().baseUrl = "http://127.0.0.1:" + port + "/";
-        }
-
-        // Loads the scene, supplies the login and menu panels and the net-status panel's buttons, then starts the game
-        void Start(Action<GameHost> configure = null)
-        {
-            configure?.Invoke(host);
-            LoadScene();
-            loginPanel = Panel("login", "usernameInput", "passwordInput", "userList", "loginButton", "newUserButton", "exitButton");
-            Add<CustomDropdownList>(loginPanel.menuPanelItems[2]).settings.itemPrefab = Prefab<CustomDropdownItem>(new GameObject("item")).gameObject;
-            Panel("loginFailed", "failedLoginOkButton");
-            menuPanel = Panel("menu", "playButton", "optionsButton", "helpButton", "leaderboardButton", "logoutButton", "exitButton", "userNameTxt");
-            Panel("helpPanel", "closeHelpButton");
-            Panel("confirmExitGame", "yesButton", "noButton");
-            Panel("options", "exitLevelButton");
-            // The overlays start hidden, as the scene holds them
-            host.scene.GetComponentInChildren<ConnectingPanel>(true).gameObject.SetActive(false);
-            host.scene.GetComponentInChildren<NetStatusPanel>(true).gameObject.SetActive(false);
-            NewUserPanel newUser = host.scene.GetComponentInChildren<NewUserPanel>(true);
-            newUser.usernameInputField.transform.SetParent(newUser.inputFieldParent);
-            Prefab<AvatarItem>(host.gameSettingsInstaller.gameSettings.avatarPanelSettings.avatarItemPrefab);
-            host.Start();
         }
 
         T Field<T>(MenuPanel panel, string item) where T : Component => panel.menuPanelItems.Single(menuItem => menuItem.description == item).GetComponent<T>();
@@ -95,7 +73,7 @@ namespace Game.Tests
         [Fact]
         public void OfflineLoginRefusesAWrongPasswordThenReachesTheMenuWithTheUserName()
         {
-            Start();
+            StartScene();
 
             LogIn("info", "wrong");
             Assert.True(Active("loginFailed"));
@@ -110,7 +88,7 @@ namespace Game.Tests
         [Fact]
         public void OnlineLoginChecksTheVersionGetsATokenAndTheUserDetails()
         {
-            Start(h => Online());
+            StartScene(h => Online());
 
             LogIn("info", "wrong");
             RunUntil(() => Active("loginFailed"));
@@ -126,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void ANewUserNeedsAValidNewNameAndAnAvatarAndIsSaved()
         {
-            Start(h => h.gameSettingsInstaller.gameSettings.loginManagerSettings.useUserList = true);
+            StartScene(h => h.gameSettingsInstaller.gameSettings.loginManagerSettings.useUserList = true);
             NewUserPanel newUser = Get<NewUserPanel>();
             TMP_InputField name = newUser.usernameInputField;
             void Enter(string text)
@@ -160,9 +138,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithoutTheLoginManagerInitGoesToTheMapAndSavesUnderTheSaveSettingsName()
+        {
+            StartScene(h => h.gameSettingsInstaller.gameSettings.gameManagerSettings.useLoginManager = false);
+            Assert.Equal(SceneStates.levelSelection, States.CurrentState);
+
+            // A new player: the avatar is picked first
+            AvatarPanel avatars = Get<AvatarPanel>();
+            avatars.avatarItems[1].ButtonClicked();
+            avatars.OkButtonClicked();
+            Assert.Contains("\"avatarId\":2", File.ReadAllText(Path.Combine(dataPath, "userData")).Replace(" ", ""));
+            LoginManager login = Get<LoginManager>();
+            login.LoadActiveUserData();
+            Assert.Equal(2, login.activeUserData.userSaveJson.avatarId);
+        }
+
+        [Fact]
         public void TheMenusButtonsOpenHelpAndOptionsLogOutAndExitWhenConfirmed()
         {
-            Start();
+            StartScene();
             LogIn("info", "12345");
 
             States.ButtonClicked("helpButton");
@@ -190,7 +184,7 @@ namespace Game.Tests
         [Fact]
         public void WithNoPingReplyTheNetStatusPanelOffersRetryAndLogout()
         {
-            Start(h =>
+            StartScene(h =>
             {
                 Online();
                 ServerSet serverSet = Comm.ReturnSelectedServerSet();
@@ -219,7 +213,7 @@ namespace Game.Tests
         [Fact]
         public void TheMenuRetriesAFailedCallAndLogsOutPastTheAllowedAttempts()
         {
-            Start(h => Online());
+            StartScene(h => Online());
             LogIn("info", "12345");
             RunUntil(() => States.CurrentState == SceneStates.menu);
             server.Dispose();

@@ -30,24 +30,16 @@ namespace Game.Tests
 
         public PlayTests()
         {
-            host.Build();
-            GameSettings gameSettings = host.gameSettingsInstaller.gameSettings;
-            tasks = gameSettings.taskManagerSettings;
+            StartScene();
+            tasks = host.gameSettingsInstaller.gameSettings.taskManagerSettings;
             login = Get<LoginManager>();
-            taskManager = Wire(Get<TaskManager>());
+            taskManager = Get<TaskManager>();
             sceneStateManager = Get<SceneStateManager>();
 
-            Panel("levelSelection", "backButton", "finalResultButton");
-            Panel("options", "exitLevelButton");
             Get<AudioManager>().musicSource = Add<AudioSource>(Get<AudioManager>());
             Get<Timer>().miliseconds = true;
-            Get<Timer>().TimeUpEvents.AddListener(Wire(Get<PlayManager>()).TimeUp);
-            Wire(Get<SavePanel>()).settings = new Template.Nordemex.Settings { scoreVarLocaleKey = "task-score-var", lowScore = 2, mediumScore = 4 };
-            Wire(Get<ResultPanel>());
-            Wire(Get<FinalResultPanel>());
-            Prefab<ResultItem>(gameSettings.resultPanelSettings.resultItemPrefab);
-            Prefab<FinalResultItem>(gameSettings.finalResultPanelSettings.resultItemPrefab);
-            Prefab<DialogueItem>(gameSettings.dialogueUISettings.dialogueItemPrefab);
+            Get<Timer>().TimeUpEvents.AddListener(Get<PlayManager>().TimeUp);
+            Get<SavePanel>().settings = new Template.Nordemex.Settings { scoreVarLocaleKey = "task-score-var", lowScore = 2, mediumScore = 4 };
             // The map's rooms: unit 101 and the final interview 102
             Transform row = new GameObject("row").transform;
             Get<LevelManager>().rows.Add(row);
@@ -127,7 +119,7 @@ namespace Game.Tests
         public void TheChosenLanguageReachesTheTaskContent()
         {
             // Español chosen in the language panel, then the map entered again, as after the login
-            LanguagePanel languagePanel = Wire(Get<LanguagePanel>());
+            LanguagePanel languagePanel = Get<LanguagePanel>();
             languagePanel.ShowPanel(true);
             languagePanel.languageItems.Single(item => item.languageCode == "es").ButtonClicked();
             sceneStateManager.ChangeState(SceneStates.levelSelection);
@@ -136,6 +128,28 @@ namespace Game.Tests
             Assert.StartsWith("Decide si cada frase", ((TrueFalseSet)ui.ReturnUsedDataSet()).introText);
             Assert.Contains(ui.questionTxt.text, new[] { "Llegar puntual a las reuniones muestra respeto por tus compañeros.", "Nunca debes pedir ayuda a un compañero.",
                 "Un breve resumen después de una reunión ayuda a todos a recordar las decisiones." });
+        }
+
+        [Fact]
+        public void AfterTheIntroANewPlayerChoosesAMentorWhoIsSavedAndShownOnTheMap()
+        {
+            MentorSelectUI mentorSelect = Get<MentorSelectUI>();
+            login.activeUserData.userSaveJson.mentor = null;
+            login.activeUserData.userSaveJson.showIntro = true;
+            login.SaveActiveUserData();
+
+            sceneStateManager.ChangeState(SceneStates.levelSelection);
+            Assert.False(mentorSelect.gameObject.activeSelf);
+            Get<DialogueUI>().SkipButtonClicked();
+            Assert.True(mentorSelect.gameObject.activeSelf);
+            mentorSelect.mentorSelectItems.Single(item => item.mentorSet.name == "Leo").ToggleClicked(true);
+            mentorSelect.OkButtonClicked();
+            EngineLoop.Frame(1.5f);
+
+            Assert.False(mentorSelect.gameObject.activeSelf);
+            Assert.Equal("Leo", Saved.userSaveJson.mentor);
+            Assert.False(Saved.userSaveJson.showIntro);
+            Assert.Equal("Leo", Get<Template.Nordemex.PlayerGUI>().mentorNameTxt.text);
         }
 
         [Fact]
@@ -292,7 +306,6 @@ namespace Game.Tests
         {
             CompleteUnits(4, 9);
             sceneStateManager.ButtonClicked("finalResultButton");
-            Add<CustomDropdownList>(Panel("login", "usernameInput", "passwordInput", "userList").menuPanelItems[2]);
 
             Get<FinalResultPanel>().ConfirmResetButtonClicked();
             Assert.Equal(SceneStates.login, sceneStateManager.CurrentState);

@@ -6,6 +6,7 @@ using System.Reflection;
 using Host;
 using Template.Helpers;
 using Template.Nordemex;
+using Template.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -60,14 +61,45 @@ namespace Game.Tests
         protected T Get<T>() => host.sceneContainer.Resolve<T>();
         protected SceneStateManager States => Get<SceneStateManager>();
 
-        // Loads the scene and gives each of its objects the UI children that its fields name, before they are injected
-        protected void LoadScene()
+        protected MenuPanel loginPanel, menuPanel;
+
+        // Loads the scene, supplies what it holds (its objects' UI, the menu panels with their items, the components of
+        // the prefabs), then starts the game
+        protected void StartScene(Action<GameHost> configure = null)
         {
+            configure?.Invoke(host);
             host.Load();
-            foreach (MonoBehaviour behaviour in host.scene.GetComponentsInChildren<MonoBehaviour>(true).Where(behaviour => GameHost.SceneBehaviours.Contains(behaviour.GetType())))
+            GameObject scene = host.scene;
+            foreach (MonoBehaviour behaviour in scene.GetComponentsInChildren<MonoBehaviour>(true).Where(behaviour => GameHost.SceneBehaviours.Contains(behaviour.GetType())))
             {
                 Wire(behaviour);
             }
+            // The overlays and pop-ups start hidden
+            scene.GetComponentInChildren<ConnectingPanel>(true).gameObject.SetActive(false);
+            scene.GetComponentInChildren<NetStatusPanel>(true).gameObject.SetActive(false);
+            scene.GetComponentInChildren<MentorSelectUI>(true).gameObject.SetActive(false);
+            NewUserPanel newUser = scene.GetComponentInChildren<NewUserPanel>(true);
+            newUser.usernameInputField.transform.SetParent(newUser.inputFieldParent);
+            MentorSelectUI mentorSelect = scene.GetComponentInChildren<MentorSelectUI>(true);
+            mentorSelect.mentorDialogue = Add<DialogueItem>(mentorSelect);
+            mentorSelect.playerDialogue = Add<DialogueItem>(mentorSelect);
+
+            loginPanel = Panel("login", "usernameInput", "passwordInput", "userList", "loginButton", "newUserButton", "exitButton");
+            Add<CustomDropdownList>(loginPanel.menuPanelItems[2]).settings.itemPrefab = Prefab<CustomDropdownItem>(new GameObject("item")).gameObject;
+            Panel("loginFailed", "failedLoginOkButton");
+            menuPanel = Panel("menu", "playButton", "optionsButton", "helpButton", "leaderboardButton", "logoutButton", "exitButton", "userNameTxt");
+            Panel("helpPanel", "closeHelpButton");
+            Panel("confirmExitGame", "yesButton", "noButton");
+            Panel("levelSelection", "backButton", "finalResultButton");
+            Panel("options", "exitLevelButton");
+
+            GameSettings gameSettings = host.gameSettingsInstaller.gameSettings;
+            Prefab<AvatarItem>(gameSettings.avatarPanelSettings.avatarItemPrefab);
+            Prefab<DialogueItem>(gameSettings.dialogueUISettings.dialogueItemPrefab);
+            Prefab<MentorSelectItem>(gameSettings.mentorSelectUISettings.mentorSelectItemPrefab);
+            Prefab<ResultItem>(gameSettings.resultPanelSettings.resultItemPrefab);
+            Prefab<FinalResultItem>(gameSettings.finalResultPanelSettings.resultItemPrefab);
+            host.Start();
         }
 
         // A child carrying a new component, wired before it wakes

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Host;
 using Server;
@@ -35,10 +33,7 @@ namespace Game.Tests
         // The client pointed at a server stand-in on a free port of this machine
         void Online()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
             server = new GameServer(port, Path.Combine(AppContext.BaseDirectory, "users.json"));
             server.Start();
             Comm.offlineMode = false;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json;
 using Server;
@@ -180,15 +178,6 @@ namespace Game.Tests
                 EngineLoop.Frame();
             }
             Assert.True(recorder.calls.Contains(callback), callback + " not called; got: " + string.Join(", ", recorder.calls));
-        }
-
-        static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         sealed class Recorder : IReturnCommunication

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Host;
 using Template.Helpers;
@@ -30,6 +32,16 @@ namespace Game.Tests
             EngineLoop.Reset();
             dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Application.persistentDataPath = dataPath;
+        }
+
+        // A free port on this machine, for a server stand-in
+        protected static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         protected static void RunFrames(int count)

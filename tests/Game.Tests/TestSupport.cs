@@ -89,10 +89,10 @@ namespace Game.Tests
             // The overlays and pop-ups start hidden
             scene.GetComponentInChildren<ConnectingPanel>(true).gameObject.SetActive(false);
             scene.GetComponentInChildren<NetStatusPanel>(true).gameObject.SetActive(false);
-            scene.GetComponentInChildren<MentorSelectUI>(true).gameObject.SetActive(false);
+            MentorSelectUI mentorSelect = scene.GetComponentInChildren<MentorSelectUI>(true);
+            mentorSelect.gameObject.SetActive(false);
             NewUserPanel newUser = scene.GetComponentInChildren<NewUserPanel>(true);
             newUser.usernameInputField.transform.SetParent(newUser.inputFieldParent);
-            MentorSelectUI mentorSelect = scene.GetComponentInChildren<MentorSelectUI>(true);
             mentorSelect.mentorDialogue = Add<DialogueItem>(mentorSelect);
             mentorSelect.playerDialogue = Add<DialogueItem>(mentorSelect);
 
@@ -163,7 +163,5 @@ namespace Game.Tests
             Get<MenuManager>().menuPanels.Add(panel);
             return panel;
         }
-
-        protected TMP_InputField Item(MenuPanel panel, string item) => panel.menuPanelItems.Single(menuItem => menuItem.description == item).GetComponent<TMP_InputField>();
     }
 }

@@ -42,7 +42,7 @@ public class FillImageEdge : MonoBehaviour {
 			GetComponent<RectTransform>().anchoredPosition =
 					new Vector2(imagePoint.x - imageLength / 2 +
 					            (image.fillAmount * imageLength) + offset,
-							image.transform.position.y);
+							imagePoint.y);
 		}
 	}
 }

@@ -5,6 +5,7 @@ using Zenject;
 using System.Linq;
 using UniRx;
 using System;
+using System.Globalization;
 
 namespace Template.Helpers
 {
@@ -16,6 +17,7 @@ namespace Template.Helpers
         public Settings settings = new Settings();
         public bool isAnimating;
         Action tweening;
+        int clearCount;
         AudioManager audioManager;
         FxItem.Factory fxItemFactory;
 
@@ -52,10 +54,13 @@ namespace Template.Helpers
         }
         IEnumerator PlayComboSeq(float delay, FxItem.Settings fxItemSettings)
         {
+            int clearsBefore = clearCount;
             yield return new WaitForSeconds(delay);
+            // A ClearFx during the delay cancels this effect.
+            if (clearsBefore != clearCount) yield break;
             var fxItem = fxItemFactory.Create();
             fxItems.Add(fxItem);
-            fxItem.transform.SetParent(transform);
+            fxItem.transform.SetParent(itemParent);
             fxItem.transform.localScale = Vector3.one * settings.sizeModifier;
             fxItem.transform.localPosition = Vector3.zero;
             fxItem.Init(this, fxItemSettings, settings.defaultItemContent, settings.defaultItemTimerSettings);
@@ -85,6 +90,7 @@ namespace Template.Helpers
                 }
             }
             fxItems.Clear();
+            clearCount++;
             isAnimating = false;
         }
         public void StopAudioFx(bool fadeOutSource = false, float fadeOutStep = 3f)
@@ -188,9 +194,9 @@ namespace Template.Helpers
                     for (var i = 0; i < paramCounnt; i++)
                     {
                         // index: 0 = "new", 1 = "name/desc" 2 = "duration" so parameters can start at 3
-                        parameters[i] = float.Parse(set[3 + i]);
+                        parameters[i] = float.Parse(set[3 + i], CultureInfo.InvariantCulture);
                     }
-                    return new TweenSet(set[1], new List<TweenStep> { new TweenStep(set[1], float.Parse(set[2]), parameters) });
+                    return new TweenSet(set[1], new List<TweenStep> { new TweenStep(set[1], float.Parse(set[2], CultureInfo.InvariantCulture), parameters) });
                 }
                 Debug.LogWarning("Cannot create new tweenSet: " + (set.Length > 1 ? set[1] : description));
                 return null;

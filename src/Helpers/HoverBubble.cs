@@ -88,7 +88,7 @@ public class HoverBubble : MonoBehaviour {
 	}
 
 	void MoveToStartPoint() {
-		transform.localPosition = Vector3.Lerp(transform.localPosition, Vector2.zero, Time.deltaTime * 10);
+		transform.localPosition = Vector3.Lerp(transform.localPosition, startPoint, Time.deltaTime * 10);
 		coolDownCounter         += Time.deltaTime;
 	}
 

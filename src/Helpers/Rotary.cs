@@ -45,9 +45,7 @@ public class Rotary : MonoBehaviour {
 	}
 
 	public void Activate(bool enable) {
-		if (enable) {
-			settings.enabled = true;
-		}
+		settings.enabled = enable;
 	}
 
 	void Start() {

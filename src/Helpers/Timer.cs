@@ -170,8 +170,8 @@ namespace Template.Helpers
 
 		public void AdjustTimer(int timeInSeconds, bool debugOn){
 			// adjustedtime should  count towards the timeAdjustment
-			adjustedTime += Mathf.Clamp(timeInSeconds, -totalSecs,( ((totalTime/1000) - totalSecs ))); // adjustedTime need to be bound by the recorded time, since it's used for calculating timepassed, don't want the logic to break
-			totalSecs =  Mathf.Clamp(totalSecs + timeInSeconds, 0,totalTime/1000);
+			adjustedTime += Mathf.Clamp(timeInSeconds, -totalSecs,( (GetTime() - totalSecs ))); // adjustedTime need to be bound by the recorded time, since it's used for calculating timepassed, don't want the logic to break
+			totalSecs =  Mathf.Clamp(totalSecs + timeInSeconds, 0,GetTime());
 			if (debugOn){
 				Debug.Log("AdjustTime: " + timeInSeconds +", totalTime: " + totalSecs);
 			}
@@ -219,7 +219,7 @@ namespace Template.Helpers
 
 		public string TimePassedString(int timeAdj){
 
-			var timePassed = (countDown) ? GetTime() - totalSecs - timeAdj : GetTime() + totalSecs;
+			var timePassed = (countDown) ? GetTime() - totalSecs - timeAdj : totalSecs - GetTime();
 			var timer = timePassed;
 
 			return FormatTimerText(GetMins((int)timer), GetSecs((int)timer));

@@ -126,7 +126,8 @@ namespace Template.Helpers
             {
                 if (isNavigateBackward)
                 {
-                    if (currentSelectableIndex == 0)
+                    // A selection missing from the sorted list (index -1) counts as the first entry.
+                    if (currentSelectableIndex <= 0)
                     {
                         // Without wrap-around, the ends return null and focus stays put.
                         nextSelectable = isWrapAround ? orderedSelectables[numOrderSelectable - 1] : null;

@@ -35,7 +35,7 @@ namespace Template.Helpers
         {
             if (!this.active) { return; }
             leftArrow.rectTransform.anchoredPosition = new Vector2(Mathf.PingPong(Time.time * settings.pingPongSpeed, settings.pingPongDistance), leftArrow.rectTransform.anchoredPosition.y);
-            rightArrow.rectTransform.anchoredPosition = new Vector2(-Mathf.PingPong(Time.time * settings.pingPongSpeed, settings.pingPongDistance), leftArrow.rectTransform.anchoredPosition.y);
+            rightArrow.rectTransform.anchoredPosition = new Vector2(-Mathf.PingPong(Time.time * settings.pingPongSpeed, settings.pingPongDistance), rightArrow.rectTransform.anchoredPosition.y);
         }
     }
 }

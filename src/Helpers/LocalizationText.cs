@@ -135,8 +135,8 @@ public class LocalizationText : MonoBehaviour, IInitializable
 		}
 
 
-        // A fresh lookup by key is passed to Tools.UpdateText together with the same label.
-        Tools.UpdateText(textMesh, localization.Txt(localeKey));
+        // The fetched finalText is passed to Tools.UpdateText together with the same label.
+        Tools.UpdateText(textMesh, finalText);
 	}
 
     private void CheckReferences()

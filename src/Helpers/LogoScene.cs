@@ -83,7 +83,7 @@ public class LogoScene : MonoBehaviour
             {
                 timeCounter += Time.deltaTime;
 
-                if (fadeInSettings.useZoom && (Vector2.Distance(transform.localScale, targetZoomScale) > fadeInSettings.zoomScaleThreshold))
+                if (fadeInSettings.useZoom && (Vector2.Distance(logo.transform.localScale, targetZoomScale) > fadeInSettings.zoomScaleThreshold))
                 {
 					// Scale changes by at most zoomSpeed times frame time per frame, so with speed
 					// 0.5 over a 1 second fade it changes by at most 0.5.
@@ -114,7 +114,7 @@ public class LogoScene : MonoBehaviour
             {
                 timeCounter += Time.deltaTime;
 
-                if (fadeOutSettings.useZoom && (Vector2.Distance(transform.localScale, targetZoomScale) > fadeOutSettings.zoomScaleThreshold))
+                if (fadeOutSettings.useZoom && (Vector2.Distance(logo.transform.localScale, targetZoomScale) > fadeOutSettings.zoomScaleThreshold))
                 {
 					logo.transform.localScale = Vector2.MoveTowards(logo.transform.localScale, targetZoomScale, fadeOutSettings.zoomSpeed * Time.deltaTime);
                 }

@@ -30,7 +30,7 @@ namespace Template.Helpers
 
         private void UpdateOutlineAlpha(float value)
         {
-            float alpha = Mathf.Clamp(settings.minAlpha, 0, 1) + Mathf.PingPong(value, settings.maxAlpha);
+            float alpha = Mathf.Clamp(settings.minAlpha, 0, 1) + Mathf.PingPong(value, settings.maxAlpha - settings.minAlpha);
             if (outline != null)
             {
                 outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, alpha);

@@ -16,6 +16,7 @@ public class PlaceHolderChild : MonoBehaviour {
 
 	public void AddToParent(PlaceHolderParent placeHolderParent) {
 		if (placeHolderParent != null) {
+			this.placeHolderParent = placeHolderParent;
 			placeHolderParent.AddChild(this);
 		}
 	}

@@ -65,7 +65,11 @@ namespace Template.Helpers
 
         public void UpdateLivesTxt(int value)
         {
+            // The life particle is spawned below, so the value update spawns none.
+            bool useParticles = settings.useParticles;
+            settings.useParticles = false;
             UpdateScoreSetValue(RewardType.life, value);
+            settings.useParticles = useParticles;
 
             if (settings.useParticles)
             {

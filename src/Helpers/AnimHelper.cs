@@ -117,6 +117,7 @@ namespace Template.Helpers
 
         IEnumerator BlinkGOSeq(float delay, GameObject go, int times, float delayInterval)
         {
+            yield return new WaitForSeconds(delay);
             bool blink = true;
             int count = 0;
             while (go != null && count < times)
@@ -140,6 +141,7 @@ namespace Template.Helpers
 
         IEnumerator BlinkSpritesSeq(float delay, List<SpriteRenderer> spriteRnds, int times, float delayInterval)
         {
+            yield return new WaitForSeconds(delay);
             bool blink = true;
             int count = 0;
             while (spriteRnds != null && count < times)
@@ -167,6 +169,7 @@ namespace Template.Helpers
 
         IEnumerator FlashFocusSpriteSeq(float delay, Image image, int times, float delayInterval, Color focusColor)
         {
+            yield return new WaitForSeconds(delay);
             bool focusOn = true;
             int count = 0;
             Color startingColor = image.color;
@@ -209,6 +212,7 @@ namespace Template.Helpers
             GameObject reporter,
             string messageMethod)
         {
+            yield return new WaitForSeconds(startDelay);
             Sprite startingSprite = image.sprite;
             bool flashOn = true;
             int count = 0;
@@ -503,12 +507,13 @@ namespace Template.Helpers
 
         IEnumerator ShakeScreenSeq(float delay, float shake, float decreaseFactor, float radius)
         {
+            yield return new WaitForSeconds(delay);
             Vector3 startPos = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z);
             Vector3 shakePos = new Vector3();
             while (shake > 0 && stateManager.gameState != GameState.paused)
             {
-                shakePos = new Vector3(UnityEngine.Random.insideUnitCircle.x * radius, UnityEngine.Random.insideUnitCircle.y * radius, Camera.main.transform.localPosition.z);
-                Camera.main.transform.localPosition = shakePos;
+                shakePos = new Vector3(startPos.x + UnityEngine.Random.insideUnitCircle.x * radius, startPos.y + UnityEngine.Random.insideUnitCircle.y * radius, startPos.z);
+                Camera.main.transform.position = shakePos;
                 shake -= Time.deltaTime * decreaseFactor;
                 yield return null;
             }
@@ -523,6 +528,7 @@ namespace Template.Helpers
         }
         IEnumerator LerpMoveSeq(float delay, Transform _transform, Vector2 endPos, float speed, float stopDistance)
         {
+            yield return new WaitForSeconds(delay);
             Vector2 startPos = _transform.position;
             float startTimestamp = Time.time;
             while (Vector2.Distance(_transform.position, endPos) > stopDistance)
@@ -538,7 +544,7 @@ namespace Template.Helpers
         #region Auto ScrollRect
         public void AutoScrollRect(float delay, float speed, ScrollRect scrollRect, bool vertical, bool pause, bool debugOn)
         {
-            StartCoroutine(AutoScrollRectSeq(delay, speed, scrollRect, true, true, false));
+            StartCoroutine(AutoScrollRectSeq(delay, speed, scrollRect, vertical, pause, debugOn));
         }
         IEnumerator AutoScrollRectSeq(float delay, float speed, ScrollRect scrollRect, bool vertical, bool pause, bool debugOn)
         {
@@ -611,7 +617,7 @@ namespace Template.Helpers
         #region Sprite Ping Pong Up And Down Alpha
         public void SpritePoingAlpha(float delay, SpriteRenderer sprRnd, float glowSpeed)
         {
-            StartCoroutine(SpritePongAlphaSeq(0f, sprRnd, glowSpeed));
+            StartCoroutine(SpritePongAlphaSeq(delay, sprRnd, glowSpeed));
         }
         IEnumerator SpritePongAlphaSeq(float delay, SpriteRenderer sprRnd, float glowSpeed)
         {

@@ -140,7 +140,7 @@ namespace Template.Helpers
 
         public void PauseAmbience (bool enable) {
 
-            if (!soundSettings.effectsOn || ambientSource == null) {
+            if ((!enable && !soundSettings.effectsOn) || ambientSource == null) {
                 return;
             }
 

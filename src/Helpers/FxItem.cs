@@ -110,7 +110,10 @@ namespace Template.Helpers
         IEnumerator CreateParticleSeq(float delay, GameObject particlePrefab)
         {
             yield return new WaitForSeconds(delay);
-            particle = Instantiate(particlePrefab, particleParent);
+            if (particlePrefab != null)
+            {
+                particle = Instantiate(particlePrefab, particleParent);
+            }
         }
         public void PlayAnimations()
         {
@@ -135,7 +138,7 @@ namespace Template.Helpers
             {
                 if (tweenSet.steps.Any())
                 {
-                    PlayTweenStep(uiItem, tweenSetList);
+                    PlayTweenStep(uiItem, new List<TweenSet> { tweenSet });
                 }
             }
         }

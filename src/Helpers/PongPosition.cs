@@ -44,10 +44,10 @@ public class PongPosition : MonoBehaviour {
 			Vector2 finalPosVector = new Vector2(
 					(settings.orientation == Orientation.horizontal || settings.orientation == Orientation.both)
 							? value
-							: transform.localPosition.x,
+							: targetTransform.localPosition.x,
 					(settings.orientation == Orientation.vertical || settings.orientation == Orientation.both)
 							? value
-							: transform.localPosition.y);
+							: targetTransform.localPosition.y);
 
 			if (settings.debugOn) {
 				Debug.Log(finalPosVector.ToString());

@@ -260,6 +260,7 @@ namespace Template.Client
 
             if (dataStream != null)
             {
+                dataStream.Dispose();
                 dataStream = null;
             }
         }
@@ -833,7 +834,7 @@ namespace Template.Client
             var plainTextBytes = Encoding.UTF8.GetBytes(apiCall.ReturnHeaderValueByKey("client_id") + ":" + apiCall.ReturnHeaderValueByKey("client_secret"));
             var encoded = Convert.ToBase64String(plainTextBytes);
 
-            var uwr = UnityWebRequest.Post(apiCall.ReturnFullUrl(), SetHeaders(apiCall));
+            using var uwr = UnityWebRequest.Post(apiCall.ReturnFullUrl(), SetHeaders(apiCall));
 
             uwr.SetRequestHeader("Authorization", "Basic " + encoded);
 
@@ -883,7 +884,7 @@ namespace Template.Client
                                        bool debugOn)
         {
 
-            var uwr = UnityWebRequest.Get(apiCall.ReturnFullUrl());
+            using var uwr = UnityWebRequest.Get(apiCall.ReturnFullUrl());
             uwr.SetRequestHeader("Authorization", "Bearer " + tokenInfo.access_token);
 
             if (debugOn)
@@ -933,7 +934,7 @@ namespace Template.Client
                                                string pathVariable)
         {
 
-            var uwr = UnityWebRequest.Get(apiCall.ReturnFullUrl().Replace("###", pathVariable));
+            using var uwr = UnityWebRequest.Get(apiCall.ReturnFullUrl().Replace("###", pathVariable));
             uwr.SetRequestHeader("Authorization", "Bearer " + tokenInfo.access_token);
 
             if (debugOn)
@@ -981,7 +982,7 @@ namespace Template.Client
                                        bool debugOn)
         {
 
-            var uwr = UnityWebRequest.Get(apiCall.ReturnFullUrl());
+            using var uwr = UnityWebRequest.Get(apiCall.ReturnFullUrl());
 
             if (debugOn)
             {
@@ -1015,6 +1016,7 @@ namespace Template.Client
             }
 
             currentReturnCommObj = null;
+            observer.OnCompleted();
         }
         private IEnumerator PostCall<T, T2>(T dataResponseModel,
                                             T2 dataSendModel,
@@ -1045,7 +1047,7 @@ namespace Template.Client
             }
 
             byte[] bytePostData = System.Text.Encoding.UTF8.GetBytes(postData);
-            var uwr = UnityWebRequest.Put(apiCall.ReturnFullUrl(), bytePostData);
+            using var uwr = UnityWebRequest.Put(apiCall.ReturnFullUrl(), bytePostData);
             uwr.method = "POST";
             uwr.SetRequestHeader("Authorization", "Bearer " + tokenInfo.access_token);
             uwr.SetRequestHeader("Content-Type", "application/json");

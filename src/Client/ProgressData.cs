@@ -29,14 +29,14 @@ namespace Template.Client
 
         /// <summary>
         /// Opens the node after currentNode: with 5 nodes and currentNode at index 2, index 3
-        /// becomes available. With useStopNode, stopNodeIndex replaces the list length as the
-        /// limit, so a stopNodeIndex of 3 returns false at that same step. A currentNode missing
+        /// becomes available. With useStopNode, the lower of stopNodeIndex and the list length is
+        /// the limit, so a stopNodeIndex of 3 returns false at that same step. A currentNode missing
         /// from the list gives IndexOf -1, so the first node is opened.
         /// </summary>
         public bool MakeNextNodeAvailable(NodeProgress currentNode, bool setCurrentNodeId, bool makeFirstGameAvailable, bool useStopNode = false, int stopNodeIndex = 0)
         {
             int _newNodeIndex = nodes.IndexOf(currentNode) + 1;
-            if ((!useStopNode && _newNodeIndex < nodes.Count) || (useStopNode && _newNodeIndex < stopNodeIndex))
+            if (_newNodeIndex < nodes.Count && (!useStopNode || _newNodeIndex < stopNodeIndex))
             {
                 NodeProgress _newNode = nodes[_newNodeIndex];
                 if (_newNode != null)

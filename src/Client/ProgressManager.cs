@@ -126,10 +126,14 @@ namespace Template.Client
                                 }
                             }
                             // When no node matched, _oldNodeData is a fresh node with an empty
-                            // list, so nothing is removed.
+                            // list, so nothing is removed and a new entry is made for the user.
                             if (_oldNodeData.players != null && _oldNodeData.players.Contains(_playerSettings))
                             {
                                 _oldNodeData.players.Remove(_playerSettings);
+                            }
+                            else
+                            {
+                                _playerSettings = new PlayerNode.Settings { userId = commManager.ReturnPlayerData().userDetails.userId, userAvatarSettings = commManager.userDataSet.userAvatarSettings };
                             }
                             
                             // add player's name to new node

@@ -84,7 +84,10 @@ namespace Template.Client
 
                 var jsonSettings = new JsonSerializerSettings();
                 jsonSettings.NullValueHandling = NullValueHandling.Ignore;
-                dataModel = JsonConvert.DeserializeObject<T>(_resultText, jsonSettings);
+                // Fills the caller's own model, since this method returns nothing; Replace gives its
+                // lists and objects the body's values as a fresh deserialization would.
+                jsonSettings.ObjectCreationHandling = ObjectCreationHandling.Replace;
+                JsonConvert.PopulateObject(_resultText, dataModel, jsonSettings);
             }
         }
 

@@ -144,7 +144,7 @@ namespace Template.Nordemex
                 }
                 // check if unit has badges to add to final score
                 int unitBadgeValue = 0;
-                if (!Tools.IsNullOrEmpty(unit.bonusType)) {
+                if (settings.badgeGivePoints && !Tools.IsNullOrEmpty(unit.bonusType)) {
                     unitBadgeValue = ReturnBadgeValue(unit);
                 }
                 // show unit result to ui                

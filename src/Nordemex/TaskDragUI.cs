@@ -83,7 +83,7 @@ namespace Template.Nordemex
         {
             DragSet newDataSet = taskDataSet as DragSet;
             usedDataSet = newDataSet.CloneJson();
-            totalScore = (usedDataSet.answers.Count / 2) * settings.correctPoints + (usedDataSet.answers.Count / 2) * settings.correctPointsAlt;
+            totalScore = ((usedDataSet.answers.Count + 1) / 2) * settings.correctPoints + (usedDataSet.answers.Count / 2) * settings.correctPointsAlt;
         }
 
         public override void CreateNextQuestion()

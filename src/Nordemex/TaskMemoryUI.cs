@@ -130,6 +130,7 @@ namespace Template.Nordemex
             {
                 Debug.LogWarning("Memory answers and buttons mismatch");
                 taskManager.TaskCompleted(currentScore, totalScore);
+                return;
             }
 
             for (int i = 0; i < usedDataSet.answers.Count; i++)

@@ -182,14 +182,16 @@ namespace Game.Tests
             Assert.Equal("4 of 6 points", Points);
         }
 
+        TaskMemoryUI PlayMemory(int buttons) => Play<TaskMemoryUI>("MemorySet", 14, prefab =>
+        {
+            prefab.memoryButtons = Children<MemoryButton>(prefab, buttons);
+            prefab.memoryButtons.ForEach(button => button.button.gameObject.AddComponent<Image>());
+        });
+
         [Fact]
         public void MemoryClosesAWrongPairKeepsTheRightOnesAndGivesItsPointsWhenAllAreFound()
         {
-            TaskMemoryUI ui = Play<TaskMemoryUI>("MemorySet", 14, prefab =>
-            {
-                prefab.memoryButtons = Children<MemoryButton>(prefab, 6);
-                prefab.memoryButtons.ForEach(button => button.button.gameObject.AddComponent<Image>());
-            });
+            TaskMemoryUI ui = PlayMemory(6);
             // Buttons 2i and 2i+1 hold the two sides of pair i: 0 and 2 are no pair
             foreach (string pair in new[] { "02", "01", "23", "45" })
             {
@@ -203,8 +205,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DragScoresEachItemDroppedOnItsOwnZone()
+        public void MemoryWithFewerButtonsThanCardsEndsTheTaskWithNoPoints()
         {
+            PlayMemory(4);
+            Assert.Equal("0 of 6 points", Points);
+        }
+
+        [Theory]
+        [InlineData(4, "3 of 6 points")]
+        [InlineData(3, "2 of 5 points")]
+        public void DragScoresEachItemDroppedOnItsOwnZone(int pairs, string points)
+        {
+            ((DragSet)Get<ContentManager>().ReturnTaskByTaskId(15)).answers.RemoveRange(pairs, 4 - pairs);
             Prefab<DragItem>(tasks.taskDragUISettings.dragItemPrefab);
             Prefab<DropZoneItem>(tasks.taskDragUISettings.dropZoneItemPrefab);
             TaskDragUI ui = Play<TaskDragUI>("DragSet", 15);
@@ -218,10 +230,10 @@ namespace Game.Tests
             }
             host.RunFrames(70);
 
-            // A right match earns correctPoints and the next one correctPointsAlt
-            Assert.Equal("3 of 6 points", Points);
+            // A right match earns correctPoints and the next one correctPointsAlt, of a total that counts an odd pair too
+            Assert.Equal(points, Points);
             DragSet used = (DragSet)ui.ReturnUsedDataSet();
-            Assert.Equal(new[] { false, false, true, true }, used.answers.Select(item => item.isCorrect));
+            Assert.Equal(new[] { false, false, true, true }.Take(pairs), used.answers.Select(item => item.isCorrect));
             Assert.Equal("Keeps the accounts", used.answers[0].playerAnswer);
         }
 
@@ -289,13 +301,15 @@ namespace Game.Tests
         [InlineData(4, 9, 56, "pass")]
         [InlineData(4, 3, 50, "fail")]
         [InlineData(2, 9, 32, "fail")]
-        public void ACompletedGamePassesWithEnoughPointsAndEnoughInterviewPoints(int taskStars, int interviewStars, int total, string result)
+        [InlineData(3, 6, 39, "fail", false)]
+        public void ACompletedGamePassesWithEnoughPointsAndEnoughInterviewPoints(int taskStars, int interviewStars, int total, string result, bool badgeGivePoints = true)
         {
+            Get<FinalResultPanel>().settings.badgeGivePoints = badgeGivePoints;
             CompleteUnits(taskStars, interviewStars);
             Assert.Equal("completed", Saved.userSaveJson.gameStatus);
             sceneStateManager.ButtonClicked("finalResultButton");
 
-            // Unit 101's points, its badge (silver 3, bronze 1) and the interview's points
+            // Unit 101's points, its badge (silver 3, bronze 1) unless badges give no points, and the interview's points
             Assert.True(Get<FinalResultPanel>().gameObject.activeSelf);
             Assert.Equal(total, Get<FinalResultPanel>().userFinalScore);
             Assert.Equal(result, Saved.userSaveJson.gameResult);

@@ -104,6 +104,8 @@ namespace Template.Nordemex
             }
             ShowOkButton(false);
             ShowMentorDialogue(false);
+            if (playerDialogue != null)
+                playerDialogue.Show(true);
         }
 
         public void SetNextAction(NextAction nextAction)

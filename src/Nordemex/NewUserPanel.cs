@@ -97,7 +97,7 @@ namespace Template.Nordemex
 
         bool InputFieldLenghtOk(TMPro.TMP_InputField inputField)
         {
-            return inputField.text.Trim().Length > settings.inputFieldMinChars;
+            return inputField.text.Trim().Length >= settings.inputFieldMinChars;
         }
 
         public void ShowOkButton(bool enable)

@@ -70,7 +70,7 @@ namespace Template.Nordemex
             if (slider != null) {
                 slider.value = value;
             }
-            if (settings.debugOn) {
+            if (settings.debugOn && slider != null) {
                 Debug.Log("Set Slider " + slider.gameObject.name + " value: " + value);
             }
         }

@@ -407,6 +407,7 @@ namespace Template.Nordemex {
             ShowFailedLoginPanel(false);
             uiTabNavigator.SortSelectables();
             ActivateInputFields(true);
+            LoginInputFieldCheck();
             if(!Tools.IsMobilePlatform(Application.platform)) {
                 playerNameInputField.Select();
             }

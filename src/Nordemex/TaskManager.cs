@@ -65,7 +65,7 @@ namespace Template.Nordemex
         TaskGenericUI currentTaskUI;
         bool currentQuestionResult;
         int currentTaskScore;
-        List<TaskGenericType> taskSets;
+        List<TaskGenericType> taskSets = new List<TaskGenericType>();
         TaskGenericType currentTask;
 
         Localization localization;

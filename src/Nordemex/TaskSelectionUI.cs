@@ -108,7 +108,7 @@ namespace Template.Nordemex
             {
                 for (int i = 0; i < roomItems.Count; i++)
                 {
-                    var roomItemSet = currentRoomSet.ReturnRoomItemSet(currentRoomSet.roomitemSets[i].taskId);
+                    var roomItemSet = currentRoomSet.ReturnRoomItemSet(currentUnit.settings.taskIds[i]);
                     roomItems[i].UpdateSettings(roomItemSet);
 
                     LessonProgress lessonProgress = currentUnitSavedData.ReturnLessonById(roomItems[i].settings.roomItemSet.taskId);

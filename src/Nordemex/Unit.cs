@@ -72,7 +72,11 @@ namespace Template.Nordemex
             SpriteSet ss = levelManager.settings.ReturnSpriteSet((levelManager.settings.useDifferentLevelSprites ? "unit-" + settings.unitId + "_" : string.Empty) + settings.status.ToString());
             
             if (updateLabelPanel)
-                Tools.UpdateSprite(labelPanel, levelManager.settings.ReturnSpriteSet("unit-label_" + settings.status).sprite);
+            {
+                SpriteSet ls = levelManager.settings.ReturnSpriteSet("unit-label_" + settings.status);
+                if (ls != null)
+                    Tools.UpdateSprite(labelPanel, ls.sprite);
+            }
             
             if (levelManager.settings.useInactiveTextColor)
                 unitTxt.color = settings.status != UnitStatus.locked.ToString() ? levelManager.settings.activeUnitTextColor : levelManager.settings.inActiveUnitTextColor;

@@ -61,7 +61,7 @@ namespace Template.Helpers
                 LoadInfoFiles();
             }
             string value = string.Empty;
-            entries.TryGetValue(key, out value);
+            entries?.TryGetValue(key, out value);
             return value;
         }
 

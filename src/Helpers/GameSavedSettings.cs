@@ -45,8 +45,9 @@ namespace Template.Helpers
         {
             // The JSON must be an object with settingsFloat, settingsInt, settingsBool and
             // settingsString members, each a map from key to value. Members missing from the text
-            // keep the empty dictionaries set by the field initializers.
-            SettingsDictionaries settingsDictionaries = JsonConvert.DeserializeObject<SettingsDictionaries>(jsonText);
+            // keep the empty dictionaries set by the field initializers. Null text, as a missing
+            // resource gives, makes a null result.
+            SettingsDictionaries settingsDictionaries = jsonText != null ? JsonConvert.DeserializeObject<SettingsDictionaries>(jsonText) : null;
             LoadSettingsDictionaries(settingsDictionaries);
         }
 

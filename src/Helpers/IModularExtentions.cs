@@ -1,8 +1,9 @@
 /*
  * Extension methods for running actions on objects given as unconstrained type parameters, which
  * are named IModular, IAction and TAction. TakeAction logs a warning and returns when either
- * argument is null. Iterate walks a list while holding a lock on it, skips null entries with a
- * warning, and calls TakeAction on each entry when condition returns true.
+ * argument is null, and otherwise runs the action on the object when it is an IAction. Iterate
+ * walks a list while holding a lock on it, skips null entries with a warning, and calls
+ * TakeAction on each entry when condition returns true.
  */
 using System;
 using System.Collections.Generic;
@@ -20,7 +21,8 @@ namespace Template.Helpers
                 Debug.LogWarning("ModularCLass.TakeAction null parameter");
                 return;
             }
-            TakeAction(modularClass, action);
+            if (modularClass is IAction actionClass)
+                action(actionClass);
         }
 
         // Iterate through list of IModular components, if condition is true, take following action

@@ -33,12 +33,17 @@ namespace Template.Helpers
         }
 
         public Report (Report results) {
+            lessonId = results.lessonId;
+            startDateTime = results.startDateTime;
+            finishDateTime = results.finishDateTime;
             stars = results.stars;
             completeCondition = results.completeCondition;
             coins = results.coins;
+            gems = results.gems;
             correct = results.correct;
             wrong = results.wrong;
             totalDuration = results.totalDuration;
+            items = new List<ReportItem>(results.items);
         }
 
         public Report () {}

@@ -183,9 +183,9 @@ namespace Template.Helpers
 
         public static List<T> GetRandomItems<T>(this IList<T> list, int amount, bool remove = false)
         {
-            if (amount > list.Count)
+            if (amount > list.Distinct().Count())
             {
-                amount = list.Count;
+                amount = list.Distinct().Count();
             }
 
             List<T> returnList = new List<T>();
@@ -253,13 +253,15 @@ namespace Template.Helpers
 
             while (counter > 1)
             {
-                byte[] b = new byte[1];
+                byte[] b = new byte[4];
+                uint r;
                 do
                 {
                     provider.GetBytes(b);
-                } while (b[0] >= counter * (Byte.MaxValue / counter));
+                    r = BitConverter.ToUInt32(b, 0);
+                } while (r >= (uint)counter * (UInt32.MaxValue / (uint)counter));
 
-                int index = (b[0] % counter);
+                int index = (int)(r % (uint)counter);
                 counter--;
 
                 T value = list[index];

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Host;
+using Newtonsoft.Json;
 using Template.Client;
 using Template.Helpers;
 using Template.Nordemex;
@@ -116,10 +119,60 @@ namespace Game.Tests
             Assert.Equal("", localization.Txt("no-such-key"));
         }
 
+        // What call returns, failing when it has not finished within a few seconds
+        static T Within<T>(Func<T> call)
+        {
+            Task<T> task = Task.Run(call);
+            Assert.True(task.Wait(TimeSpan.FromSeconds(5)), "did not finish");
+            return task.Result;
+        }
+
         [Fact]
         public void GameInfoGivesTheShippedVersion()
         {
             Assert.Equal("1.0.0", host.sceneContainer.Resolve<GameInfo>().ReturnEntry("version"));
+
+            // Without its file, an entry is empty
+            var dataManager = host.sceneContainer.Resolve<DataManager>();
+            dataManager.settings.gameInfoFile = "no-such-file";
+            var gameInfo = new GameInfo();
+            gameInfo.Construct(new GameInfo.Settings(), dataManager);
+            Assert.Equal("", gameInfo.ReturnEntry("version"));
+        }
+
+        [Fact]
+        public void SavedSettingsFromAMissingResourceOnlyWarn()
+        {
+            var savedSettings = host.sceneContainer.Resolve<GameSavedSettings>();
+            Assert.Contains("Cannot load Settings List", Scene.Output(() => savedSettings.LoadSettingsFromResources("no-such-settings")));
+        }
+
+        [Fact]
+        public void ReportCopyKeepsEveryField()
+        {
+            var report = new Report(42) { gems = 3, coins = 5, startDateTime = new DateTime(2024, 5, 1), finishDateTime = new DateTime(2024, 5, 2) };
+            report.items.Add(new ReportItem(7));
+            Assert.Equal(JsonConvert.SerializeObject(report), JsonConvert.SerializeObject(new Report(report)));
+        }
+
+        [Fact]
+        public void ModularActionsRunOnEachItem()
+        {
+            var taken = new List<string>();
+            new List<string> { "a", "b" }.Iterate<string, string>(() => true, taken.Add);
+            Assert.Equal(new[] { "a", "b" }, taken);
+        }
+
+        [Fact]
+        public void ListShuffleAndRandomPicksFinish()
+        {
+            // A list longer than a byte counts
+            List<int> list = Enumerable.Range(0, 300).ToList();
+            Within(() => { list.Shuffle(); return list; });
+            Assert.Equal(Enumerable.Range(0, 300), list.OrderBy(i => i));
+
+            // Repeated items give fewer distinct picks than asked
+            Assert.Equal(new[] { 1, 2 }, Within(() => new List<int> { 1, 1, 2 }.GetRandomItems(3)).OrderBy(i => i));
         }
 
         [Fact]

@@ -75,6 +75,7 @@ public class DragHandler :MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 		this.id            = id;
 		this.zoneType      = zoneType;
 		this.rootTransform = rootTransform;
+		this.customCamera  = customCamera;
 		active             = false;
 	}
 

@@ -65,6 +65,17 @@ namespace Template.Helpers {
             }
         }
 
+        private void OnDisable()
+        {
+            // Deactivating the object stops a running ToggleSeq before it clears coroutine, so it
+            // is cleared here for the next Toggle to start a fresh sequence. Disabling only this
+            // component leaves the sequence running.
+            if (!gameObject.activeInHierarchy)
+            {
+                coroutine = null;
+            }
+        }
+
         /// <summary>
         /// Assigns the bool value to settings.open and sets the image fill amount to one or zero.
         /// </summary>

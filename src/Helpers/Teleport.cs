@@ -94,7 +94,7 @@ namespace Template.Helpers
 		{
 			yield return new WaitForSeconds(startDelay);
 
-			if (collision.gameObject == null){
+			if (collision == null){
 				SetTriggers(true);
 				yield break;
 			}
@@ -102,7 +102,10 @@ namespace Template.Helpers
 			if (detectAndTeleportParent){
 				var parent = collision.transform.parent;
 
-				if (parent == null) yield break;
+				if (parent == null){
+					SetTriggers(true);
+					yield break;
+				}
 				rigidBody = parent.GetComponent<Rigidbody2D>();
 
 				if (parent.CompareTag(detectionTag)){

@@ -58,9 +58,10 @@ namespace Template.Helpers {
             // in seconds either way.
             timeCounter += Time.deltaTime;
             if(timeCounter < activationTime) { return; }
-            // After the delay the button is made interactable on every tick, so hasTriggered, not
-            // the interactable flag, is what prevents a second press.
-            if (!button.interactable)
+            // After the delay the button is made interactable on every tick until it is used, so
+            // hasTriggered, not the interactable flag, is what prevents a second press, and
+            // notInteractableAfterUse keeps it disabled after that press.
+            if (!hasTriggered && !button.interactable)
             {
                 button.interactable = true;
             }

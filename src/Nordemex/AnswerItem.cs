@@ -29,6 +29,7 @@ namespace Template.Nordemex
         {
             if (enable)
             {
+                CancelInvoke("DeActivate");
                 gameObject.SetActive(enable);
                 if (answerButton != null)
                 {

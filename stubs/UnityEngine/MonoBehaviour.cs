@@ -101,6 +101,11 @@ namespace UnityEngine
         {
             EngineLoop.invokes.Add(new EngineLoop.PendingInvoke { owner = this, method = methodName, time = Time.time + time, tick = EngineLoop.tick });
         }
+
+        public void CancelInvoke(string methodName)
+        {
+            EngineLoop.invokes.RemoveAll(pending => (object)pending.owner == this && pending.method == methodName);
+        }
     }
 
     public class YieldInstruction { }

@@ -183,9 +183,10 @@ namespace Template.Helpers
 
         public static List<T> GetRandomItems<T>(this IList<T> list, int amount, bool remove = false)
         {
-            if (amount > list.Distinct().Count())
+            int distinctCount = list.Distinct().Count();
+            if (amount > distinctCount)
             {
-                amount = list.Distinct().Count();
+                amount = distinctCount;
             }
 
             List<T> returnList = new List<T>();

@@ -36,14 +36,10 @@ namespace Template.Client
 
             public string ReturnSpriteFileName()
             {
-                string _fileName = string.Empty;
-                
                 // System.Uri throws on a null or relative imageUrl. For an absolute URL whose path
                 // ends in /avatars/cat.png, the result is cat.png.
                 var _uri = new System.Uri(imageUrl);
-                _fileName = Path.GetFileName(_uri.LocalPath);
-
-                return _fileName;
+                return Path.GetFileName(_uri.LocalPath);
             }
 
         }

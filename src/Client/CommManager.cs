@@ -301,7 +301,7 @@ namespace Template.Client
             }
         }
 
-        public void SetUserDataJson(UserSaveJson userSaveJson)
+        public void SetUserSaveJson(UserSaveJson userSaveJson)
         {
             if(userDataSet != null)
             {

@@ -834,7 +834,7 @@ namespace Template.Client
             var plainTextBytes = Encoding.UTF8.GetBytes(apiCall.ReturnHeaderValueByKey("client_id") + ":" + apiCall.ReturnHeaderValueByKey("client_secret"));
             var encoded = Convert.ToBase64String(plainTextBytes);
 
-            using var uwr = UnityWebRequest.Post(apiCall.ReturnFullUrl(), SetHeaders(apiCall));
+            using var uwr = UnityWebRequest.Post(apiCall.ReturnFullUrl(), ReturnFormFields(apiCall));
 
             uwr.SetRequestHeader("Authorization", "Basic " + encoded);
 
@@ -851,9 +851,9 @@ namespace Template.Client
 
             var startTime = UnityEngine.Time.time;
             yield return uwr.SendWebRequest();
-            float endTime = UnityEngine.Time.time - startTime;
+            float callDuration = UnityEngine.Time.time - startTime;
 
-            if (debugOn) { Debug.Log("Call duration: " + endTime.ToString("n3")); }
+            if (debugOn) { Debug.Log("Call duration: " + callDuration.ToString("n3")); }
 
             currentReturnCommObj = returnCommObj;
 
@@ -899,10 +899,10 @@ namespace Template.Client
 
             var startTime = UnityEngine.Time.time;
             yield return uwr.SendWebRequest();
-            float endTime = UnityEngine.Time.time - startTime;
+            float callDuration = UnityEngine.Time.time - startTime;
 
 
-            if (debugOn) { Debug.Log("Call duration: " + endTime.ToString("n3")); }
+            if (debugOn) { Debug.Log("Call duration: " + callDuration.ToString("n3")); }
 
             currentReturnCommObj = returnCommObj;
 
@@ -949,10 +949,10 @@ namespace Template.Client
 
             var startTime = UnityEngine.Time.time;
             yield return uwr.SendWebRequest();
-            float endTime = UnityEngine.Time.time - startTime;
+            float callDuration = UnityEngine.Time.time - startTime;
 
 
-            if (debugOn) { Debug.Log("Call duration: " + endTime.ToString("n3")); }
+            if (debugOn) { Debug.Log("Call duration: " + callDuration.ToString("n3")); }
 
             currentReturnCommObj = returnCommObj;
 
@@ -996,10 +996,10 @@ namespace Template.Client
 
             var startTime = UnityEngine.Time.time;
             yield return uwr.SendWebRequest();
-            float endTime = UnityEngine.Time.time - startTime;
+            float callDuration = UnityEngine.Time.time - startTime;
 
 
-            if (debugOn) { Debug.Log("Call duration: " + endTime.ToString("n3")); }
+            if (debugOn) { Debug.Log("Call duration: " + callDuration.ToString("n3")); }
 
             currentReturnCommObj = returnCommObj;
 
@@ -1066,9 +1066,9 @@ namespace Template.Client
 
             var startTime = UnityEngine.Time.time;
             yield return uwr.SendWebRequest();
-            float endTime = UnityEngine.Time.time - startTime;
+            float callDuration = UnityEngine.Time.time - startTime;
 
-            if (debugOn) { Debug.Log("Call duration: " + endTime.ToString("n3")); }
+            if (debugOn) { Debug.Log("Call duration: " + callDuration.ToString("n3")); }
 
             currentReturnCommObj = returnCommObj;
 
@@ -1176,14 +1176,14 @@ namespace Template.Client
             currentReturnCommObj = null;
         }
 
-        private Dictionary<string, string> SetHeaders(ApiCall apiCall)
+        private Dictionary<string, string> ReturnFormFields(ApiCall apiCall)
         {
-            Dictionary<String, String> headers = new Dictionary<string, string>();
+            Dictionary<String, String> formFields = new Dictionary<string, string>();
             foreach (Parameter parameter in apiCall.parameters)
             {
-                headers.Add(parameter.description, parameter.value);
+                formFields.Add(parameter.description, parameter.value);
             }
-            return headers;
+            return formFields;
         }
     }
 }

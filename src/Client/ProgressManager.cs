@@ -51,8 +51,7 @@ namespace Template.Client
                 return;
             }
             
-            NodeProgress _selectedNodeProgress = new NodeProgress();
-            _selectedNodeProgress = progressData.ReturnNodeById(selectedNodeId);
+            NodeProgress _selectedNodeProgress = progressData.ReturnNodeById(selectedNodeId);
             if (_selectedNodeProgress == null)
             {
                 Debug.LogWarning(selectedNodeId + " node not exists in progressData");

@@ -35,10 +35,9 @@ namespace Template.Client
                     Debug.Log("Call response:\n" + _resultText);
                 }
 
-                var jsonSettings = new JsonSerializerSettings();
                 // Marking each error handled makes Json.NET log the failing member and carry on,
                 // so one malformed field does not abort the whole model.
-                jsonSettings = new JsonSerializerSettings { Error = (sender, args) =>
+                var jsonSettings = new JsonSerializerSettings { Error = (sender, args) =>
                 {
                     Debug.LogError(args.ErrorContext.Error.Message);
                     args.ErrorContext.Handled = true;
@@ -101,8 +100,7 @@ namespace Template.Client
             string _serialized = JsonConvert.SerializeObject(originalObject);
             var jsonSettings = new JsonSerializerSettings();
             jsonSettings.ObjectCreationHandling = ObjectCreationHandling.Replace;
-            dataModel = JsonConvert.DeserializeObject<T>(_serialized, jsonSettings);
-            return dataModel;
+            return JsonConvert.DeserializeObject<T>(_serialized, jsonSettings);
         }
 
        

@@ -44,7 +44,7 @@ public class LevelLessons
 
     public LessonAssign ReturnLessonAssignByNodeId(int nodeId)
     {
-        return this.nodeLessonsAssigns.FirstOrDefault(lesson => lesson.nodeId == nodeId);
+        return this.nodeLessonsAssigns.FirstOrDefault(assign => assign.nodeId == nodeId);
     }
 }
 
@@ -109,9 +109,7 @@ public class LessonManager
     {
         LevelLessons levelLessons = settings.ReturnLessonsByLevel(level);
 
-        LessonAssign nodeLessons = levelLessons.ReturnLessonAssignByNodeId(nodeId);
-
-        return nodeLessons;
+        return levelLessons.ReturnLessonAssignByNodeId(nodeId);
     }
 
     /// <summary>

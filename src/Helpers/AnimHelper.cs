@@ -352,10 +352,10 @@ namespace Template.Helpers
         #region Fade Image
         public void FadeImage(Image img, float startDelay, float speed, bool fadeIn, float targetValue, bool fadeInFromZeroAlpha = true)
         {
-            StartCoroutine(FadeSpriteSeq(img, startDelay, speed, fadeIn, targetValue, fadeInFromZeroAlpha));
+            StartCoroutine(FadeImageSeq(img, startDelay, speed, fadeIn, targetValue, fadeInFromZeroAlpha));
         }
 
-        IEnumerator FadeSpriteSeq(Image img, float startDelay, float speed, bool fadeIn, float targetValue, bool fadeInFromZeroAlpha = true)
+        IEnumerator FadeImageSeq(Image img, float startDelay, float speed, bool fadeIn, float targetValue, bool fadeInFromZeroAlpha = true)
         {
             yield return new WaitForSeconds(startDelay);
             if (img == null)
@@ -552,12 +552,11 @@ namespace Template.Helpers
             bool goinUp = false;
             while (scrollRect != null)
             {
-                float normVal;
                 if (goinUp)
                 {
                     if (vertical)
                     {
-                        if ((normVal = scrollRect.verticalNormalizedPosition += speed) >= 0.99f)
+                        if ((scrollRect.verticalNormalizedPosition += speed) >= 0.99f)
                         {
                             goinUp = false;
                             if (pause)
@@ -568,7 +567,7 @@ namespace Template.Helpers
                     }
                     else
                     {
-                        if ((normVal = scrollRect.horizontalNormalizedPosition += speed) >= 0.99f)
+                        if ((scrollRect.horizontalNormalizedPosition += speed) >= 0.99f)
                         {
                             goinUp = false;
                             if (pause)
@@ -582,7 +581,7 @@ namespace Template.Helpers
                 {
                     if (vertical)
                     {
-                        if ((normVal = scrollRect.verticalNormalizedPosition -= speed) <= 0.01f)
+                        if ((scrollRect.verticalNormalizedPosition -= speed) <= 0.01f)
                         {
                             if (pause)
                             {
@@ -593,7 +592,7 @@ namespace Template.Helpers
                     }
                     else
                     {
-                        if ((normVal = scrollRect.horizontalNormalizedPosition -= speed) <= 0.01f)
+                        if ((scrollRect.horizontalNormalizedPosition -= speed) <= 0.01f)
                         {
                             if (pause)
                             {

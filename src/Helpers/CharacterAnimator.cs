@@ -43,9 +43,7 @@ namespace Template.Helpers
             {
                 this.baseSpeed = 1;
                 this.idleAnimationName = string.Empty;
-                List<GameState> activeGameStates = new List<GameState>();
-                activeGameStates.Add(GameState.inGame);
-                this.activeGameStates = activeGameStates;
+                this.activeGameStates = new List<GameState> { GameState.inGame };
                 this.idleAnimations = new List<IdleAnimationEvent>();
             }
         }

@@ -19,11 +19,11 @@ namespace Template.Helpers
             return (T)Enum.Parse(typeof(T), value);
         }
 
-        public static bool CheckEnum<Enum>(this string txt, params Enum[] values)
+        public static bool CheckEnum<T>(this string txt, params T[] values)
         {
             // The text is parsed with ToEnum, so an unknown name throws instead of returning
             // false.
-            return values.Contains(txt.ToEnum<Enum>());
+            return values.Contains(txt.ToEnum<T>());
         }
 
         // Check if STRING is an enum value name of given of EnumType T typ

@@ -51,21 +51,21 @@ namespace Template.Helpers
             LoadSettingsDictionaries(settingsDictionaries);
         }
 
-        public void LoadSettingsDictionaries(SettingsDictionaries settingsLists)
+        public void LoadSettingsDictionaries(SettingsDictionaries loadedDictionaries)
         {
             // A null result leaves the current settingsDictionaries as it was and only logs a
             // warning.
-            if (settingsLists != null)
+            if (loadedDictionaries != null)
             {
-                this.settingsDictionaries = settingsLists;
+                this.settingsDictionaries = loadedDictionaries;
                 if (debugOn)
                 {
                     // The four maps are serialized one after another into a single log entry, in
                     // the order float, int, bool, string.
-                    Debug.Log("GameSaveSettings: " + JsonConvert.SerializeObject(settingsLists.settingsFloat, Formatting.Indented)
-                    + JsonConvert.SerializeObject(settingsLists.settingsInt, Formatting.Indented)
-                    + JsonConvert.SerializeObject(settingsLists.settingsBool, Formatting.Indented)
-                    + JsonConvert.SerializeObject(settingsLists.settingsString, Formatting.Indented));
+                    Debug.Log("GameSaveSettings: " + JsonConvert.SerializeObject(loadedDictionaries.settingsFloat, Formatting.Indented)
+                    + JsonConvert.SerializeObject(loadedDictionaries.settingsInt, Formatting.Indented)
+                    + JsonConvert.SerializeObject(loadedDictionaries.settingsBool, Formatting.Indented)
+                    + JsonConvert.SerializeObject(loadedDictionaries.settingsString, Formatting.Indented));
                 }
             }
             else

@@ -29,9 +29,7 @@ public class PlaceHolderParent : MonoBehaviour {
 	void Start() { }
 
 	public void InitChildren() {
-		List<PlaceHolderChild> tempList = Tools.ReturnChildListMonoBehaviour<PlaceHolderChild>(transform);
-
-		placeHolderChildren = tempList ?? new List<PlaceHolderChild>();
+		placeHolderChildren = Tools.ReturnChildListMonoBehaviour<PlaceHolderChild>(transform) ?? new List<PlaceHolderChild>();
 	}
 
 	public PlaceHolderChild CreateAndReturnChild() {

@@ -220,9 +220,8 @@ namespace Template.Helpers
 		public string TimePassedString(int timeAdj){
 
 			var timePassed = (countDown) ? GetTime() - totalSecs - timeAdj : totalSecs - GetTime();
-			var timer = timePassed;
 
-			return FormatTimerText(GetMins((int)timer), GetSecs((int)timer));
+			return FormatTimerText(GetMins((int)timePassed), GetSecs((int)timePassed));
 		}
 		public string FormatTimerText(int mins, int secs)
 		{

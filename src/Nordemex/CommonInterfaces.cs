@@ -32,8 +32,8 @@ namespace Template.Nordemex
 
   public interface ITaskUI
   {
-    void Init(TaskManager questionsManager, Transform parentTransform);
-    void InitData(TaskGenericType questionData, params object[] parameters);
+    void Init(TaskManager taskManager, Transform parentTransform);
+    void InitData(TaskGenericType taskDataSet, params object[] parameters);
     void CreateNextQuestion();
 
     void ShowPanel(bool enable);

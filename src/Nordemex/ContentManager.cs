@@ -98,7 +98,7 @@ namespace Template.Nordemex
 				foreach (var set in taskSets.trueFalseSets)
 				{
 					set.taskTypeSet = "TrueFalseSet";
-					allTasks.Add((TaskGenericType)set);
+					allTasks.Add(set);
 				}
 			}
 
@@ -107,7 +107,7 @@ namespace Template.Nordemex
 				foreach (var set in taskSets.multipleChoiceSets)
 				{
 					set.taskTypeSet = "MultipleChoiceSet";
-					allTasks.Add((TaskGenericType)set);
+					allTasks.Add(set);
 				}
 			}
 			
@@ -116,7 +116,7 @@ namespace Template.Nordemex
 				foreach (var set in taskSets.decisionTreeSets)
 				{
 					set.taskTypeSet = "DecisionTreeSet";
-					allTasks.Add((TaskGenericType)set);
+					allTasks.Add(set);
 				}
 			}
 
@@ -125,7 +125,7 @@ namespace Template.Nordemex
 				foreach (var set in taskSets.memorySets)
 				{
 					set.taskTypeSet = "MemorySet";
-					allTasks.Add((TaskGenericType)set);
+					allTasks.Add(set);
 				}
 			}
 
@@ -134,7 +134,7 @@ namespace Template.Nordemex
 				foreach (var set in taskSets.dragSets)
 				{
 					set.taskTypeSet = "DragSet";
-					allTasks.Add((TaskGenericType)set);
+					allTasks.Add(set);
 				}
 			}
 
@@ -143,7 +143,7 @@ namespace Template.Nordemex
 				foreach (var set in taskSets.wordPuzzleSets)
 				{
 					set.taskTypeSet = "WordPuzzleSet";
-					allTasks.Add((TaskGenericType)set);
+					allTasks.Add(set);
 				}
 			}
 

@@ -156,8 +156,7 @@ namespace Template.Nordemex
         public string ReturnUnitName(int unitId)
         {
             Unit unit = units.FirstOrDefault(item => item.settings.unitId == unitId);
-            TMPro.TMP_Text tmpText = unit.unitTxt;
-            return tmpText.text;
+            return unit.unitTxt.text;
         }
     }
 }

@@ -183,12 +183,12 @@ namespace Template.Nordemex
             resultItem.UpdateContent(index == -1 ? questionText : PrepareQuestionTxt(index + 1, questionText, TextSet.trueFalse.ToString(), TextSetStyle.questionFormatKey.ToString()), playerAnswer == string.Empty ? string.Empty : PrepareAnswerTxt(playerAnswer, TextSet.trueFalse.ToString(), TextSetStyle.answerFormatKey.ToString()), feedbackText, playerAnswerCorrect);
         }
 
-        private string PrepareQuestionTxt(int questionNumber, string questionText, string StringSet, string stringFormatLocalizationKey) {
-            return string.Format(localization.Txt(settings.ReturnStringSets(StringSet).ReturnStringSet(stringFormatLocalizationKey).value), questionNumber.ToString(), questionText);
+        private string PrepareQuestionTxt(int questionNumber, string questionText, string stringSetsDescription, string stringFormatLocalizationKey) {
+            return string.Format(localization.Txt(settings.ReturnStringSets(stringSetsDescription).ReturnStringSet(stringFormatLocalizationKey).value), questionNumber.ToString(), questionText);
         }
 
-        private string PrepareAnswerTxt(string answerText, string StringSet, string stringFormatLocalizationKey) {
-            return string.Format(localization.Txt(settings.ReturnStringSets(StringSet).ReturnStringSet(stringFormatLocalizationKey).value), answerText);
+        private string PrepareAnswerTxt(string answerText, string stringSetsDescription, string stringFormatLocalizationKey) {
+            return string.Format(localization.Txt(settings.ReturnStringSets(stringSetsDescription).ReturnStringSet(stringFormatLocalizationKey).value), answerText);
         }
 
         #endregion ACTIONS

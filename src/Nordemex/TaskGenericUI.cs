@@ -28,12 +28,12 @@ namespace Template.Nordemex
 
         }
 
-        public virtual void Init(TaskManager questionsManager, Transform parentTransform)
+        public virtual void Init(TaskManager taskManager, Transform parentTransform)
         {
 
         }
 
-        public virtual void InitData(TaskGenericType questionData, params object[] parameters)
+        public virtual void InitData(TaskGenericType taskDataSet, params object[] parameters)
         {
 
         }

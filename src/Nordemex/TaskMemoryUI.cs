@@ -32,9 +32,7 @@ namespace Template.Nordemex
             flashTimes = 6;
             flashInterval = 0.2f;
             endDelay = 0.5f;
-            List<GameState> activeGameStates = new List<GameState>();
-            activeGameStates.Add(GameState.inGame);
-            this.activeGameStates = activeGameStates;
+            this.activeGameStates = new List<GameState> { GameState.inGame };
         }
     }
 
@@ -94,8 +92,8 @@ namespace Template.Nordemex
 
         public override void InitData(TaskGenericType taskDataSet, params object[] parameters)
         {
-            var type = taskDataSet as MemorySet;
-            usedDataSet = Tools.CloneJson(type);
+            var newDataSet = taskDataSet as MemorySet;
+            usedDataSet = Tools.CloneJson(newDataSet);
             totalScore = settings.totalCorrectPoints;
             totalMatchSets = usedDataSet.answers.Count;
         }

@@ -70,11 +70,11 @@ namespace Template.Nordemex
 
         public override void InitData(TaskGenericType taskDataSet, params object[] parameters)
         {
-            var type = taskDataSet as MultipleChoiceSet;
-            usedDataSet = Tools.CloneJson(type);
+            var newDataSet = taskDataSet as MultipleChoiceSet;
+            usedDataSet = Tools.CloneJson(newDataSet);
             usedDataSet.questions.Clear();
-            remainingQuestions = type.questions.ToList();
-            totalQuestions = type.questions.Count;
+            remainingQuestions = newDataSet.questions.ToList();
+            totalQuestions = newDataSet.questions.Count;
             correctPoints = usedDataSet.categoryId != levelManager.settings.specialCategoryId ? settings.correctPoints : settings.finalTaskCorrectPoints;
             totalScore = totalQuestions * correctPoints;
         }

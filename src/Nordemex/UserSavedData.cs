@@ -31,9 +31,7 @@ namespace Template.Nordemex {
                                                              || item.nodeState == UnitStatus.completedPerfect.ToString()).ToList().Count;
             // True only when exactly one node is not completed: 5 nodes with 4 done gives true,
             // all 5 done gives false, and an empty list gives false.
-            bool c1 = nodeComplete == (progressData.nodes.Count - 1);
-            
-            return c1;
+            return nodeComplete == (progressData.nodes.Count - 1);
         }
     }
 }
